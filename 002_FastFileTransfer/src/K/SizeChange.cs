@@ -1,0 +1,70 @@
+using System.Windows.Forms;
+
+namespace K
+{
+    public class SizeChange
+    {
+        /// <summary>
+        /// 画像のサイズを変更する処理
+        /// </summary>
+
+        public static void XYZ(float[] image, double iscale,double jscale,double kscale, Data data, ref float[] outimage)
+        {
+            Affine affine = new Affine();
+
+            double cx, cy, cz;
+            data.prog.Maximum = data.maxframe;
+            data.prog.Value = 0;
+
+            //変更後の格納場所を作る
+            outimage = new float[Data.p((int)(data.width * iscale), (int)(data.height * jscale), (int)(data.slice * kscale), data.maxframe, data)];
+            float val;
+            for (int frame = 1; frame <= data.maxframe; frame++)
+            {
+                for (int k = 0; k < data.slice; k++)
+                {
+                    for (int j = 0; j < data.height; j++)
+                    {
+                        // Loops and writes follow the unscaled dimensions; scaling only moves
+                        // where each voxel samples from. x is read at i whatever iscale is.
+                        for (int i = 0; i < data.width; i++)
+                        {
+                            val = 0;
+                            affine.SetMatrixScale(iscale, jscale, kscale);
+                            affine.ConvertCoordinate(i, j, k, out cx, out cy, out cz);
+                            // Clamping to size-2 keeps the +1 neighbour index in range. The edges
+                            // repeat the last valid sample instead of going to 0.
+                            if (cx < 0)
+                                cx = 0;
+                            if (cx > (data.width - 2))
+                                cx = data.width - 2;
+                            if (cy < 0)
+                                cy = 0;
+                            if (cy > (data.height - 2))
+                                cy = data.height - 2;
+                            if (cz < 0)
+                                cz = 0;
+                            if (cz > (data.slice - 2))
+                                cz = (data.slice - 2);
+                            if (k < 0 || k >= data.slice - 1 || j < 0 || j >= data.height - 1)
+                                val = 0;
+                            int value_k1 = (int)cz;
+                            int value_k2 = (int)cz + 1;
+                            int value_j1 = (int)cy;
+                            int value_j2 = (int)cy + 1;
+                            // With jscale 0.5 and j = 5, cy = 2.5, so rows 2 and 3 blend equally.
+                            double a1 = (image[Data.p(i, value_j1, value_k2, frame, data)] - image[Data.p(i, value_j1 , value_k1, frame, data)]) * (cz - value_k1) + image[Data.p(i, value_j1, value_k1, frame,data)];
+                            double a2 = (image[Data.p(i, value_j2, value_k2, frame, data)] - image[Data.p(i, value_j2, value_k1, frame, data)]) * (cz - value_k1) + image[Data.p(i, value_j2, value_k1, frame,data)];
+                            double val2 = (a2 - a1) * (cy - value_j1) + a1;
+                            val = (float)val2;
+                            outimage[(Data.p(i,j,k,frame,data))] = val;
+                        }
+                    }
+                }
+                data.prog.Value = frame;
+                Application.DoEvents();
+            }
+            data.prog.Value = 0;
+        }
+    }
+}

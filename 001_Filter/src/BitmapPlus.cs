@@ -6,7 +6,7 @@ namespace Filter
     /// <summary>
     /// Pointer access to the locked bits requires compiling with unsafe code enabled.
     /// </summary>
-    unsafe class BitmapPlus
+    public unsafe class BitmapPlus
     {
         public Bitmap _bmp = null;
         BitmapData _img = null;

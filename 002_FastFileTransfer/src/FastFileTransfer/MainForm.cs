@@ -22,9 +22,7 @@ namespace FastFileTransfer
         {
             InitializeComponent();
             LoadLastSessionData();
-            // This recreates Profiles.dat empty, adds "Test" to the profile list and clears the
-            // transfer list.
-            SaveProfileData();
+            LoadProfileData();
             delegateEvent = new DelegateEvent(Event);
             tsStatusLabel.Text = "Ready";
         }
@@ -295,7 +293,12 @@ namespace FastFileTransfer
             
             // This is asynchronous for the same reason. The dialog stays modal while this loop
             // refreshes it every 500 ms.
+            transferStatus = null;
             this.BeginInvoke(delegateEvent, 2, thargs); // Transfer started event
+            // A short transfer can end before the dialog opens; it is refreshed and closed only
+            // once it is shown.
+            while (transferStatus == null || !transferStatus.Visible)
+                Thread.Sleep(10);
             while (!sst.isCompleted())
             {
                 Thread.Sleep(500); 

@@ -25,6 +25,8 @@ namespace FastFileTransfer
         private bool bIsConnected=false;
         private bool bIsCompleted=false;
         private bool bIsChecksumOK=false;
+        private bool bIsAborted=false;
+        private Socket sTransfer;
 
         private const byte VERSION_MAJOR = 0;
         private const byte VERSION_MINOR = 44;
@@ -328,11 +330,13 @@ namespace FastFileTransfer
                 lTotalTransferSize += to.getSize();
                 files += to.getFiles();
             }
-            tsiStatus = new TransferStatusImplementation(Path.GetDirectoryName(transferObjects[0].getSearchPath()), lTotalTransferSize, files);
-
             handler.LingerState.LingerTime = 100;
 
             TransferProtocolCode(handler);
+
+            // As on the receiving side, the status (and with it the status dialog) follows the
+            // handshake, so the dialog never opens over the handshake's message box.
+            tsiStatus = new TransferStatusImplementation(Path.GetDirectoryName(transferObjects[0].getSearchPath()), lTotalTransferSize, files);
 
             SendBuf(handler, BitConverter.GetBytes(iBlockSize), "Error in transfer: Couldn't send block size");
 
@@ -447,12 +451,39 @@ namespace FastFileTransfer
             if (bIsStarted)
                 throw new System.Exception("Cannot start more than once");
 
-            if (bIsServer)
+            try
             {
-                StartListening(bIsSender, toTransferObjects, sFolder);
-                return;
+                if (bIsServer)
+                {
+                    StartListening(bIsSender, toTransferObjects, sFolder);
+                    return;
+                }
+                StartClient(bIsSender, toTransferObjects, sFolder);
             }
-            StartClient(bIsSender, toTransferObjects, sFolder);
+            catch (Exception)
+            {
+                if (!bIsAborted)
+                    throw;
+
+                // Abort closed the socket under the transfer: the buffer thread of the file in
+                // progress is ended here, where no further file can start.
+                Value<uint> buffer = (tsiStatus == null) ? null : tsiStatus.getBufferUse();
+                if (buffer is BufferReader)
+                    ((BufferReader)buffer).Terminate();
+                if (buffer is BufferWriter)
+                    ((BufferWriter)buffer).Terminate();
+            }
+        }
+
+        /// <summary>
+        /// Stops the running transfer: its socket is closed, which ends the transfer thread.
+        /// </summary>
+        public void Abort()
+        {
+            bIsAborted = true;
+            if (sTransfer != null)
+                sTransfer.Close();
+            bIsCompleted = true;
         }
 
         public bool isStarted()
@@ -486,6 +517,7 @@ namespace FastFileTransfer
             bIsStarted = true;
 
             Socket handler = listener.Accept();
+            sTransfer = handler;
 
             bIsConnected = true;
 
@@ -510,6 +542,7 @@ namespace FastFileTransfer
             bIsStarted = true;
 
             senderORreceiver.Connect(remoteEP);
+            sTransfer = senderORreceiver;
 
             bIsConnected = true;
 
@@ -525,6 +558,10 @@ namespace FastFileTransfer
 
         private void TransferProtocolCode(Socket handler)
         {
+            // Both sides agree on the version of the protocol code first; this code has version 1.
+            byte version = TransferProtocolCode_Init(handler, new byte[] { 1 });
+            if (version == 1)
+                TransferProtocolCode_v1(handler);
         }
     }
 }

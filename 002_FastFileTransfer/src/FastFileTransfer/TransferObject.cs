@@ -78,7 +78,7 @@ namespace FastFileTransfer
         {
             int iStringBytes = System.BitConverter.ToInt32(data, pos);
             string basePath = Path.GetFullPath(beginPath);
-            if (!basePath.EndsWith("\\")) basePath += "\\";
+            if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString())) basePath += Path.DirectorySeparatorChar;
             searchPath = Path.GetFullPath(basePath + Encoding.Unicode.GetString(data, pos + 4, iStringBytes));
             if (!searchPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
                 throw new System.Exception("Received path lies outside the destination folder");

@@ -20,7 +20,7 @@ namespace K {
         public static void Image(float[] image, int slice, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width, data.height);
             int pix;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
 
@@ -52,7 +52,7 @@ namespace K {
         public static void Image2(float[] image, int slice, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * 2, data.height * 2);
             int pix;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
 
             bmpd.BeginAccess();
 
@@ -85,7 +85,7 @@ namespace K {
         public static void Images(float[] image, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             bmpd.BeginAccess();
             for (int k = 0; k < data.slice; k++) {
                 // k*width / (width*xn) equals k / xn under integer division, so this is (k % xn) *
@@ -118,7 +118,7 @@ namespace K {
         public static void ImagesS(float[] image, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             bmpd.BeginAccess();
             for (int i = 0; i < data.width; i++) {
                 // Same column formula as Images, with the x index as the tile number: (i % xn) *
@@ -151,7 +151,7 @@ namespace K {
         public static void Images2(float[] image, int fromk, int tok, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             bmpd.BeginAccess();
             for (int k = fromk; k <= tok; k++) {
                 // t = k - fromk is the cell number, and its row is t / (xn/2). Each row is
@@ -190,7 +190,7 @@ namespace K {
         public static void ImagesROI(float[] image, int[] roi, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //b変更のロック
             bmpd.BeginAccess();
             for (int k = 0; k < data.slice; k++) {
@@ -229,7 +229,7 @@ namespace K {
         public static void ImagesROI(float[] image, int[] roi1, int[] roi2, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
             for (int k = 0; k < data.slice; k++) {
@@ -274,7 +274,7 @@ namespace K {
         public static void ImagesROI2(float[] image, int[] roi, int fromk, int tok, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
             for (int k = fromk; k <= tok; k++) {
@@ -316,7 +316,7 @@ namespace K {
         public static void FrameROI(float[] image, int[] roi, int frame, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
 
@@ -358,7 +358,7 @@ namespace K {
         public static void ImagesColorROI(float[] image, int[,] roi, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
             for (int k = 0; k < data.slice; k++) {
@@ -404,7 +404,7 @@ namespace K {
         public static void ImagesEdge2(float[] image, int[] edge, int fromk, int tok, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             bmpd.BeginAccess();
             for (int k = fromk; k <= tok; k++) {
                 int smoveY = (k - fromk) / (data.xn / 2) * data.height * 2;
@@ -442,7 +442,7 @@ namespace K {
             var pixR = 0;
             var pixG = 0;
             var pixB = 0;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
 
             bmpd.BeginAccess();
 
@@ -489,7 +489,7 @@ namespace K {
         public static void FusionImages(float[] image1, Data data1, float[] image2, Data data2, int transparency, PictureBox picbox, Data cdata) {
             int pix1, pix2, pixR, pixG, pixB;
             Bitmap bmp = new Bitmap(cdata.width * cdata.xn, cdata.height * cdata.yn);
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロックを開始する
             bmpd.BeginAccess();
             for (int k = 0; k < cdata.slice; k++) {
@@ -528,7 +528,7 @@ namespace K {
         public static void TwoROI(float[] image, int[] roi1, int[] roi2, PictureBox picbox, Data data) {
             Bitmap bmp = new Bitmap(data.width * data.xn, data.height * data.yn);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
             for (int k = 0; k < data.slice; k++) {
@@ -591,7 +591,7 @@ namespace K {
 
             Bitmap bmp = new Bitmap(data.height, data.slice);
             int pix, pixR, pixG, pixB;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             //変更のロック
             bmpd.BeginAccess();
 
@@ -662,7 +662,7 @@ namespace K {
             // 640 pixels.
             Bitmap bmp = new Bitmap(640, 640);
             int num;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             bmpd.BeginAccess();
 
             if (flg == 0) {
@@ -863,7 +863,7 @@ namespace K {
                 int size = 100;
                 max = suv.Max();
                 int[] num10 = new int[40];
-                for (int i = 1; i <= 10; i++) {
+                for (int i = 1; i < 40; i++) {
                     num10[i] = (int)(255.0 / max * suv[i]);
                     if (num10[i] < 0) num10[i] = 0;
                     if (num10[i] > 255) num10[i] = 255;
@@ -1089,7 +1089,7 @@ namespace K {
 
             Bitmap bmp = new Bitmap(640, 640);
             int num;
-            BitmapPlus bmpd = new BitmapPlus(bmp);
+            global::Filter.BitmapPlus bmpd = new global::Filter.BitmapPlus(bmp);
             bmpd.BeginAccess();
 
             // The bar, the map, EndAccess, the PictureBox hand-off and the labels all run only

@@ -256,9 +256,9 @@ while ( true)
    	if ( token[ 0].Equals("Position(mm)"))
    	{
         	split1 = token[ 1].Split( ',');
-        	data. position.x = Convert. ToDouble( split1[ 0]);
-        	data. position.y = Convert. ToDouble( split1[ 1]);
-        	data. position. z = Convert. ToDouble(split1[ 2].Substring(0,split1[ 2]. Length - 2));
+        	data. ipp.x = Convert. ToDouble( split1[ 0]);
+        	data. ipp.y = Convert. ToDouble( split1[ 1]);
+        	data. ipp. z = Convert. ToDouble(split1[ 2].Substring(0,split1[ 2]. Length - 2));
         	}
    	if ( token[ 0].Equals("FrameDuration(msec)"))
    	{
@@ -336,8 +336,7 @@ str = "StudyDescription=" + data. studes + ";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
 str = "Unit=" + data. unit + ";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
-// This key is written as "Nickname", but the reader compares against "NickName".
-str = "Nickname="+ data. nick + ";;";
+str = "NickName="+ data. nick + ";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
 str = "Matrix="+ data. width+  ","+data. height+  ","+data. slice + ";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
@@ -347,7 +346,6 @@ str = "Gates="+ data. gate + ";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
 str = "PixelSpacing(mm)="+ data.pixsize.x+  ","+data.pixsize.y+  ","+data.pixsize.z + ";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
-// The position is written from ipp, while the reader stores it in position.
 str = "Position(mm)=" +data.ipp.x+  ","+data.ipp.y+  ","+data.ipp.z+";;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
 str = "FrameDuration(msec)=";
@@ -481,11 +479,9 @@ for (frame = 1; frame <= data.maxframe; frame++)
 			{
 				if (rroi[width + height * data.width + slice * data.width * data.height] > 0)
 				{
-					// The source index uses slice*width + height*width*height, while rroi uses the
-					// height*width + slice*width*height order.
-					outimage[rroi[width + height * data.width + slice * data.width * data.height], frame] += originalimage[width + slice * data.width + height * data.width * data.height + frame * data.width * data.height * data.slice];
+					outimage[rroi[width + height * data.width + slice * data.width * data.height], frame] += originalimage[width + height * data.width + slice * data.width * data.height + frame * data.width * data.height * data.slice];
 			 		counter[rroi[width + height * data.width + slice * data.width * data.height]]++;
-					outimage[1, frame] += originalimage[width + slice * data.width + height * data.width * data.height + frame * data.width * data.height * data.slice];
+					outimage[1, frame] += originalimage[width + height * data.width + slice * data.width * data.height + frame * data.width * data.height * data.slice];
 			 		count++;
 				}
 			}
@@ -619,7 +615,7 @@ else
 // The common grid is square in-plane, so height is set equal to width.
 cdata.height = cdata.width;
 if(data1.pixsize.z*data1.slice>data2.pixsize.z*data2.slice)cdata.slice = (int)(data2.pixsize.z*data2.slice/cdata.pixsize.z);
-else  cdata.slice = (int)(data2.pixsize.z*data1.slice/cdata.pixsize.z);
+else  cdata.slice = (int)(data1.pixsize.z*data1.slice/cdata.pixsize.z);
 bx = (int)(data1.width * data1.pixsize.x / cdata.pixsize.x+0.5);
 // The buffer is grown by one and then to an even size, so rounded indices near the edge stay in
 // range.
@@ -629,9 +625,10 @@ bx++;
 by = bx;
 float[,,] voxel = new float[bx, by, data1.slice];
 bx = (int)(data2.width * data2.pixsize.x / cdata.pixsize.x+0.5);
-by = bx;
+bx ++;
 if (bx % 2 != 0)
 bx++;
+by = bx;
 float[,,] voxel2 = new float[bx, by, data2.slice];
 data1.prog.Maximum = data1.slice;
 for( k = 0;k < data1.slice;k++)
@@ -737,7 +734,7 @@ int i,j,k;
 int m=0;
 // The slice count is rescaled so that z spacing matches x. For example, 20 slices at 6 mm with x=3
 // mm gives 40 slices. data is changed in place.
-data.slice=(int)(data.slice*data.pixsize.x/data.pixsize.z+0.5);
+data.slice=(int)(data.slice*data.pixsize.z/data.pixsize.x+0.5);
 correct1 = new int[data.width * data.height * data.slice];
 correct2 = new int[data.width * data.height * data.slice];
 for( k = 0;k < data.slice;k++)
@@ -747,9 +744,9 @@ for( k = 0;k < data.slice;k++)
 	        for( i = 0;i < data.width;i++)
 	        {
 			m=i+j*data.width+k*data.width*data.height;
-			// Each output slice takes the nearest input slice by rounding.
-			correct1[m] = image1[i +j * data.width + (int)(k*data.pixsize.x/data.pixsize.z+0.5)*data.height*data.width];
-			correct2[m] = image2[i +j * data.width + (int)(k*data.pixsize.x/data.pixsize.z+0.5)*data.height*data.width];
+			// Each output slice takes the input slice at or above its depth, which always exists.
+			correct1[m] = image1[i +j * data.width + (int)(k*data.pixsize.x/data.pixsize.z)*data.height*data.width];
+			correct2[m] = image2[i +j * data.width + (int)(k*data.pixsize.x/data.pixsize.z)*data.height*data.width];
 		}
 	}
 }

@@ -49,10 +49,9 @@ namespace K
                                     if (x > data.width - 1) x = data.width - 1;
                                     if (y < 0) y = 0;
                                     if (y > data.height - 1) y = data.height - 1;
-                                    // Compares the squared offset with r itself, not with r*r, so
-                                    // the disc radius is about sqrt(r). For example, r = 9 marks
-                                    // offsets with m*m + n*n < 9, a radius just under 3.
-                                    if (m * m + n * n < r) roi[x + y * data.width + k * data.width * data.height] = 1;
+                                    // Marks the disc of offsets with m*m + n*n < r*r. For example,
+                                    // r = 3 marks the 25 offsets closer than 3.
+                                    if (m * m + n * n < r * r) roi[x + y * data.width + k * data.width * data.height] = 1;
                                 }
         }
 
@@ -64,6 +63,7 @@ namespace K
             hp.trim1 = new Point[data.slice];
             hp.trim2 = new Point[data.slice];
             hp.center = new Point[data.slice];
+            for (int k = 0; k < data.slice; k++) { hp.trim1[k] = new Point(); hp.trim2[k] = new Point(); hp.center[k] = new Point(); }
             
             for (int k = hp.apexk; k <= hp.basek; k++)
             {

@@ -104,12 +104,11 @@ namespace K
                             {
                                 for (int vk = -data.vn; vk <= data.vn; vk++)
                                 {
-                                    // The inner offsets vi, vj and vk do not enter this index, so
-                                    // each term adds the centre voxel space times. Each frame
-                                    // therefore contributes that voxel's value plus space/2.
-                                    sum += (originalimage[k + j * data.width + i * data.width * data.height + (point.frame - 1) * data.width * data.height * data.slice] + space / 2) / space;
-                                    sum += (originalimage[k + j * data.width + i * data.width * data.height + (point.frame) * data.width * data.height * data.slice] + space / 2) / space;
-                                    sum += (originalimage[k + j * data.width + i * data.width * data.height + (point.frame + 1) * data.width * data.height * data.slice] + space / 2) / space;
+                                    // Sums the cube around (k, j, i) as the first pass does, so
+                                    // each frame contributes the cube mean plus space/2.
+                                    sum += (originalimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height + (point.frame - 1) * data.width * data.height * data.slice] + space / 2) / space;
+                                    sum += (originalimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height + (point.frame) * data.width * data.height * data.slice] + space / 2) / space;
+                                    sum += (originalimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height + (point.frame + 1) * data.width * data.height * data.slice] + space / 2) / space;
                                 }
                             }
                         }
@@ -234,8 +233,8 @@ namespace K
                     {
                         for (int i = 0; i < data.width; i++)
                         {
-                            int n = i + j * data.width + k * data.width * data.height;
-                            if (roi[n] == 1 && image[n] > max * percent)
+                            int n2 = i + j * data.width + k * data.width * data.height;
+                            if (roi[n2] == 1 && image[n2] > max * percent)
                             {
                                 pixelROI[i, j] = 1;
                             }

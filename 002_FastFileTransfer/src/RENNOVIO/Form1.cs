@@ -372,9 +372,13 @@ namespace RENNOVIO
 		{
 			str_pi = "";
 			myCol.Clear();
+			// The window's controls are changed on the window's own thread only: under Mono a
+			// change made from this thread can meet a repaint and break the text box.
+			Invoke(new MethodInvoker(delegate {
 			rep_button.Enabled = false;
 			find_button.Enabled = false;
 			button_Stop.Enabled = true;   
+			}));
 
 			try
 			{
@@ -394,6 +398,7 @@ namespace RENNOVIO
 			}
 			finally
 			{
+				Invoke(new MethodInvoker(delegate {
 				rep_button.Enabled = false;
 				button_Stop.Enabled = false;
 				
@@ -438,6 +443,7 @@ namespace RENNOVIO
 
 				rep_button.Enabled = true;
 				find_button.Enabled = true;
+				}));
 			}
 		}
 
@@ -454,7 +460,7 @@ namespace RENNOVIO
 			if(line.Length > 3*line_length)
 				line = line.Insert(3*line_length, "\r\n");
 
-			find_textBox.Text = start_rep + String.Format("\r\nModified files since: {0} - {1} ---->\r\n", min.ToShortDateString(),min.ToLongTimeString()) + "\r\nFiles found: " + count.ToString() + "\r\n\r\nSearch in progress: \r\n" + line;
+			Invoke(new MethodInvoker(delegate { find_textBox.Text = start_rep + String.Format("\r\nModified files since: {0} - {1} ---->\r\n", min.ToShortDateString(),min.ToLongTimeString()) + "\r\nFiles found: " + count.ToString() + "\r\n\r\nSearch in progress: \r\n" + line; }));
 
 			try
 			{

@@ -1,0 +1,83 @@
+using System;
+
+namespace FastFileTransfer
+{
+    /// <summary>
+    /// Shows the progress read from an iTransferStatus. TransferHandler refreshes it through
+    /// delegateUpdateForm and closes it through delegateClose; the Abort button closes it with
+    /// DialogResult.Abort.
+    /// </summary>
+    public partial class TransferStatus : System.Windows.Forms.Form
+    {
+        public DelegateUpdateForm delegateUpdateForm;
+        public DelegateClose delegateClose;
+
+        private iTransferStatus status;
+        private uint uiBuffers;
+        private DateTime dtLastUpdate;
+
+        public TransferStatus(iTransferStatus status, uint buffers)
+        {
+            InitializeComponent();
+            this.status = status;
+            this.uiBuffers = buffers;
+            dtLastUpdate = DateTime.Now;
+            delegateUpdateForm = new DelegateUpdateForm(UpdateForm);
+            delegateClose = new DelegateClose(CloseDialog);
+            UpdateForm();
+        }
+
+        /// <summary>
+        /// Only getters that hold at every moment of a transfer are read: the full path is the base
+        /// folder until the first file starts, and the buffer use is null until then.
+        /// </summary>
+        private void UpdateForm()
+        {
+            DateTime now = DateTime.Now;
+            double seconds = now.Subtract(dtLastUpdate).TotalSeconds;
+            long difference = status.getTransferedBytesDifference();
+            dtLastUpdate = now;
+
+            labelFile.Text = "File: " + status.getCurrentFullPath();
+            labelFileBytes.Text = SynchronousSocketTransfer.Size(status.getCurrentFileTransferedBytes()) + " of " + SynchronousSocketTransfer.Size(status.getCurrentFileSize());
+            progressBarFile.Value = Percent(status.getCurrentFileTransferedBytes(), status.getCurrentFileSize());
+            labelTotalBytes.Text = SynchronousSocketTransfer.Size(status.getTotalTransferedBytes()) + " of " + SynchronousSocketTransfer.Size(status.getTotalBytes());
+            progressBarTotal.Value = Percent(status.getTotalTransferedBytes(), status.getTotalBytes());
+            labelFiles.Text = "Files: " + status.getFilesTransfered() + " of " + status.getTotalFiles();
+            if (seconds > 0)
+                labelSpeed.Text = "Speed: " + SynchronousSocketTransfer.Size((long)(difference / seconds)) + "/s";
+
+            Value<uint> bufferUse = status.getBufferUse();
+            uint used = (bufferUse == null) ? 0 : bufferUse.getValue();
+            labelBuffer.Text = "Buffer: " + used + " of " + uiBuffers + " blocks";
+            progressBarBuffer.Value = Percent(used, uiBuffers);
+        }
+
+        /// <summary>
+        /// A refresh that TransferHandler queued just before the dialog closes is run now: under
+        /// Mono a call queued for a window that is gone never returns, and TransferHandler would
+        /// wait for it for good.
+        /// </summary>
+        protected override void OnFormClosing(System.Windows.Forms.FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            System.Windows.Forms.Application.DoEvents();
+        }
+
+        /// <summary>
+        /// Ends the dialog through its result, which also works while another dialog of the
+        /// program has disabled it. Any result but Abort leaves the transfer alone.
+        /// </summary>
+        private void CloseDialog()
+        {
+            DialogResult = System.Windows.Forms.DialogResult.OK;
+        }
+
+        private static int Percent(long part, long total)
+        {
+            if (total <= 0)
+                return 0;
+            return (int)Math.Min(100, 100 * part / total);
+        }
+    }
+}

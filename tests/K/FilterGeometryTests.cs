@@ -1,0 +1,97 @@
+using System.Linq;
+using K;
+using Xunit;
+
+namespace Tests
+{
+    public class FilterGeometryTests
+    {
+        [Fact]
+        public void MedianAndTimeSmoothingFilterTheInnerVoxels()
+        {
+            // 3x3x3: the centre's neighbourhood holds n*n for n = 0..26 in scrambled order.
+            Data data = KTest.NewData(3, 3, 3);
+            float[] image = Enumerable.Range(0, 27).Select(n => (float)((n * 7 % 27) * (n * 7 % 27))).ToArray();
+            float[] filtered = Enumerable.Repeat(-1f, 27).ToArray();
+            K.Filter.Median(image, data, ref filtered);
+            Assert.Equal((144 + 169) / 2f, filtered[13]);
+            Assert.Equal(-1f, filtered[0]);
+
+            // Three frames of 3x3x3; the centre voxel is 4, 8 and 20 over time.
+            data.maxframe = 3;
+            float[] frames = new float[81];
+            frames[13] = 4;
+            frames[27 + 13] = 8;
+            frames[54 + 13] = 20;
+            float[] smoothed = new float[81];
+            K.Filter.TimeSmoothing(frames, data, ref smoothed);
+            Assert.Equal((4 + 2 * 8 + 20) / 4f, smoothed[27 + 13]);
+            Assert.Equal(0, smoothed[13]);
+        }
+
+        // 100 + 10x + y + z/10 is linear, so the bilinear sampling gives it back exactly.
+        static float[] Linear(Data data)
+        {
+            float[] image = new float[data.width * data.height * data.slice];
+            for (int z = 0; z < data.slice; z++)
+                for (int y = 0; y < data.height; y++)
+                    for (int x = 0; x < data.width; x++)
+                        image[Data.p(x, y, z, data)] = 100 + 10 * x + y + z / 10f;
+            return image;
+        }
+
+        [Fact]
+        public void RotationsAndScalingResampleTheVolume()
+        {
+            Data data = KTest.NewData(8, 8, 2);
+            float[] image = Linear(data);
+            float[] rotated = new float[image.Length];
+            // A quarter turn about the slice centre (4, 4): output (x, y) reads input (8 - y, x).
+            Rotate.Z(image, 90, data, ref rotated);
+            Assert.Equal(154.1f, rotated[Data.p(4, 3, 1, data)], 3);
+            Assert.Equal(132.1f, rotated[Data.p(2, 5, 1, data)], 3);
+            Assert.Equal(0, rotated[Data.p(0, 0, 1, data)]);
+
+            // A quarter turn in the y-slice plane about (4, 4): output (y, z) reads input (8 - z, y).
+            Data tall = KTest.NewData(2, 8, 8);
+            image = Linear(tall);
+            rotated = new float[image.Length];
+            Rotate.X(image, 90, tall, ref rotated);
+            Assert.Equal(114.3f, rotated[Data.p(1, 3, 4, tall)], 3);
+            Assert.Equal(0, rotated[Data.p(1, 0, 0, tall)]);
+
+            // Half the height: row y reads input row y / 2.
+            float[] scaled = null;
+            SizeChange.XYZ(image, 1, 0.5, 1, tall, ref scaled);
+            Assert.Equal(111.2f, scaled[Data.p(1, 2, 2, tall)], 3);
+            Assert.Equal(111.7f, scaled[Data.p(1, 3, 2, tall)], 3);
+        }
+
+        [Fact]
+        public void CubicVoxelsSlideAndMirrorMoveTheSlices()
+        {
+            // 3 slices 6 mm apart resampled at 3 mm: 6 slices, each input slice twice.
+            Data data = KTest.NewData(1, 1, 3);
+            data.pixsize = new Data.Pos { x = 3, y = 3, z = 6 };
+            K.File.SetCubicVoxel(new[] { 10, 20, 30 }, new[] { 1, 2, 3 }, data, out int[] first, out int[] second);
+            Assert.Equal(new[] { 10, 10, 20, 20, 30, 30 }, first);
+            Assert.Equal(new[] { 1, 1, 2, 2, 3, 3 }, second);
+            Assert.Equal(new[] { 6.0, 3.0 }, new[] { (double)data.slice, data.pixsize.z });
+
+            // A 64 cube cut out of a 65 cube from (1, 1, 1).
+            Data big = KTest.NewData(65, 65, 65);
+            float[] image = Linear(big);
+            float[] slid = new float[image.Length];
+            K.File.Slide(image, big, 1, 1, 1, ref slid);
+            Assert.Equal(image[Data.p(1, 1, 1, big)], slid[Data.p(0, 0, 0, big)]);
+            Assert.Equal(image[Data.p(64, 64, 64, big)], slid[Data.p(63, 63, 63, big)]);
+
+            // 64 slices mirrored.
+            Data column = KTest.NewData(1, 1, 64);
+            image = Enumerable.Range(0, 64).Select(n => (float)n).ToArray();
+            float[] mirrored = new float[64];
+            K.File.Invasionk(image, column, ref mirrored);
+            Assert.Equal(Enumerable.Range(0, 64).Select(n => (float)(63 - n)), mirrored);
+        }
+    }
+}

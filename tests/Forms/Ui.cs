@@ -10,56 +10,101 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Runs a form's message loop on its own thread, as the program's Main does, and reaches its
-    /// controls and handlers from the test.
+    /// Keeps quit messages away from the message loops of the test run: under Mono the one
+    /// program's loop can end another's, and here the window thread serves every test.
+    /// </summary>
+    class QuitFilter : IMessageFilter
+    {
+        public bool PreFilterMessage(ref Message m)
+        {
+            const int WM_QUIT = 0x12;
+            return m.Msg == WM_QUIT;
+        }
+    }
+
+    /// <summary>
+    /// Shows the programs' forms on a window thread with a message loop, as their Main does, and
+    /// reaches their controls and handlers from the test.
     /// </summary>
     static class Ui
     {
-        static readonly System.Collections.Generic.List<Thread> threads = new System.Collections.Generic.List<Thread>();
         static readonly System.Collections.Generic.List<Form> forms = new System.Collections.Generic.List<Form>();
+        static Control marshal;
+        static readonly System.Collections.Generic.List<Exception> errors = new System.Collections.Generic.List<Exception>();
+
+        /// <summary>
+        /// All forms share one window thread, whose message loop runs for the whole test run: under
+        /// Mono the end of one loop can post its quit message to another thread's loop.
+        /// </summary>
+        static Control WindowThread()
+        {
+            if (marshal == null)
+            {
+                ManualResetEvent ready = new ManualResetEvent(false);
+                Application.AddMessageFilter(new QuitFilter());
+                // An exception in a window's thread fails the test that closes the window, instead
+                // of ending the run's message loops.
+                Application.ThreadException += (sender, e) => { lock (errors) errors.Add(e.Exception); };
+                Thread thread = new Thread(() =>
+                {
+                    marshal = new Control();
+                    marshal.CreateControl();
+                    ready.Set();
+                    Application.Run(new ApplicationContext());
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                ready.WaitOne();
+            }
+            return marshal;
+        }
 
         public static T Start<T>(Func<T> create) where T : Form
         {
             T form = null;
             ManualResetEvent shown = new ManualResetEvent(false);
-            Thread thread = new Thread(() =>
+            Do(WindowThread(), () =>
             {
                 form = create();
                 form.Shown += (sender, e) => shown.Set();
-                Application.Run(form);
+                form.Show();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
             Assert.True(shown.WaitOne(20000), typeof(T).Name + " did not open");
-            threads.Add(thread);
             forms.Add(form);
             return form;
         }
 
         /// <summary>
-        /// Closes every form that Start opened and waits until their threads end, so that the end
-        /// of one message loop cannot reach the forms of the next test.
+        /// Closes every form that Start opened; fails if a window's thread met an exception.
         /// </summary>
         public static void StopAll()
         {
             foreach (Form form in forms)
-                if (!form.IsDisposed)
-                    try { form.Invoke(new Action(form.Close)); } catch (InvalidOperationException) { }
-            foreach (Thread thread in threads)
-                thread.Join(10000);
+                Do(WindowThread(), () => { if (!form.IsDisposed) form.Close(); });
             forms.Clear();
-            threads.Clear();
+            lock (errors)
+            {
+                Exception[] met = errors.ToArray();
+                errors.Clear();
+                Assert.Empty(met);
+            }
         }
 
         public static void Do(Control control, Action action)
         {
-            control.Invoke(action);
+            Get(control, () => { action(); return 0; });
         }
 
+        /// <summary>
+        /// Runs on the control's thread; a thread that does not answer fails the test instead of
+        /// holding up the run.
+        /// </summary>
         public static TResult Get<TResult>(Control control, Func<TResult> function)
         {
-            return (TResult)control.Invoke(function);
+            IAsyncResult call = control.BeginInvoke(function);
+            Assert.True(call.AsyncWaitHandle.WaitOne(30000), "The window's thread does not answer");
+            return (TResult)control.EndInvoke(call);
         }
 
         public static T Field<T>(object owner, string name)

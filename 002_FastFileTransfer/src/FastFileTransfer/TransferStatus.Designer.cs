@@ -28,6 +28,7 @@ namespace FastFileTransfer
         /// </summary>
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             this.labelFile = new System.Windows.Forms.Label();
             this.labelFileBytes = new System.Windows.Forms.Label();
             this.progressBarFile = new System.Windows.Forms.ProgressBar();
@@ -38,6 +39,7 @@ namespace FastFileTransfer
             this.labelBuffer = new System.Windows.Forms.Label();
             this.progressBarBuffer = new System.Windows.Forms.ProgressBar();
             this.buttonAbort = new System.Windows.Forms.Button();
+            this.timerAbort = new System.Windows.Forms.Timer(this.components);
             this.SuspendLayout();
             // 
             // labelFile
@@ -108,19 +110,23 @@ namespace FastFileTransfer
             // 
             // buttonAbort
             // 
-            this.buttonAbort.DialogResult = System.Windows.Forms.DialogResult.Abort;
             this.buttonAbort.Location = new System.Drawing.Point(297, 173);
             this.buttonAbort.Name = "buttonAbort";
             this.buttonAbort.Size = new System.Drawing.Size(75, 23);
             this.buttonAbort.TabIndex = 9;
             this.buttonAbort.Text = "&Abort";
             this.buttonAbort.UseVisualStyleBackColor = true;
+            this.buttonAbort.Click += new System.EventHandler(this.buttonAbort_Click);
+            // 
+            // timerAbort
+            // 
+            this.timerAbort.Interval = 100;
+            this.timerAbort.Tick += new System.EventHandler(this.timerAbort_Tick);
             // 
             // TransferStatus
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.buttonAbort;
             this.ClientSize = new System.Drawing.Size(384, 208);
             this.ControlBox = false;
             this.Controls.Add(this.buttonAbort);
@@ -154,5 +160,6 @@ namespace FastFileTransfer
         private System.Windows.Forms.Label labelBuffer;
         private System.Windows.Forms.ProgressBar progressBarBuffer;
         private System.Windows.Forms.Button buttonAbort;
+        private System.Windows.Forms.Timer timerAbort;
     }
 }

@@ -5,7 +5,7 @@ namespace FastFileTransfer
     /// <summary>
     /// Shows the progress read from an iTransferStatus. TransferHandler refreshes it through
     /// delegateUpdateForm and closes it through delegateClose; the Abort button closes it with
-    /// DialogResult.Abort.
+    /// DialogResult.Abort shortly after the next refresh.
     /// </summary>
     public partial class TransferStatus : System.Windows.Forms.Form
     {
@@ -15,6 +15,7 @@ namespace FastFileTransfer
         private iTransferStatus status;
         private uint uiBuffers;
         private DateTime dtLastUpdate;
+        private bool bAbortRequested;
 
         public TransferStatus(iTransferStatus status, uint buffers)
         {
@@ -33,6 +34,15 @@ namespace FastFileTransfer
         /// </summary>
         private void UpdateForm()
         {
+            // An abort closes the dialog between two refreshes: TransferHandler has then seen the
+            // transfer still running, and its next refresh finds the dialog gone. (Under Mono a
+            // refresh queued for a window that closes meanwhile would never return.)
+            if (bAbortRequested)
+            {
+                timerAbort.Start();
+                return;
+            }
+
             DateTime now = DateTime.Now;
             double seconds = now.Subtract(dtLastUpdate).TotalSeconds;
             long difference = status.getTransferedBytesDifference();
@@ -53,15 +63,16 @@ namespace FastFileTransfer
             progressBarBuffer.Value = Percent(used, uiBuffers);
         }
 
-        /// <summary>
-        /// A refresh that TransferHandler queued just before the dialog closes is run now: under
-        /// Mono a call queued for a window that is gone never returns, and TransferHandler would
-        /// wait for it for good.
-        /// </summary>
-        protected override void OnFormClosing(System.Windows.Forms.FormClosingEventArgs e)
+        private void buttonAbort_Click(object sender, EventArgs e)
         {
-            base.OnFormClosing(e);
-            System.Windows.Forms.Application.DoEvents();
+            bAbortRequested = true;
+            buttonAbort.Enabled = false;
+        }
+
+        private void timerAbort_Tick(object sender, EventArgs e)
+        {
+            timerAbort.Stop();
+            DialogResult = System.Windows.Forms.DialogResult.Abort;
         }
 
         /// <summary>

@@ -245,6 +245,9 @@ namespace Tests
                 Assert.Contains("The checksum is correct.", Label(completed));
             Ui.Press(completed, DialogResult.OK);
             Ui.WaitUntil(() => Status(server) == "Ready", "the server is ready");
+            // Either side counts the four files of the tree, the receiver from the received list;
+            // the empty file, which ends without a byte, is counted again when top.txt starts.
+            Assert.Equal(5, Ui.Field<iTransferStatus>(Ui.Field<TransferStatus>(server, "transferStatus"), "status").getTotalFiles());
 
             Assert.Equal(big, System.IO.File.ReadAllBytes(Path.Combine(received, "src", "big.bin")));
             Assert.Equal("in the subfolder", System.IO.File.ReadAllText(Path.Combine(received, "src", "sub", "b.txt")));
@@ -259,20 +262,19 @@ namespace Tests
         }
 
         [Fact]
-        public void AbortFromTheStatusDialogEndsTheTransfer()
+        public void AbortFromTheStatusDialogEndsTheTransferAndFreesThePort()
         {
             // The peer agrees on the protocol, then reads nothing, so the sender stalls mid-file.
             string file = Path.Combine(folder, "large.bin");
             using (FileStream stream = new FileStream(file, FileMode.Create)) stream.SetLength(64 * 1024 * 1024);
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            int port = FreePort();
 
             MainForm form = Ui.Start(() => new MainForm());
-            Setup(form, false, true, port, file);
+            Setup(form, true, true, port, file);
             StartTransfer(form);
-            Socket peer = listener.AcceptSocket();
-            listener.Stop();
+            Ui.WaitForForm(f => f is ServerStarted, "the server waits");
+            Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            peer.Connect(IPAddress.Loopback, port);
             peer.Send(Encoding.ASCII.GetBytes("Init\u0001"));
             Receive(peer, 6);
             peer.Send(new byte[] { 0 });
@@ -299,6 +301,21 @@ namespace Tests
             Ui.WaitUntil(() => !reader.IsAlive, "the reader thread ends");
             Assert.DoesNotContain(Ui.OpenForms(), f => f is TransferCompleted);
             peer.Close();
+
+            // The server starts again on the same port and serves the next transfer.
+            string small = Path.Combine(folder, "small.txt");
+            System.IO.File.WriteAllText(small, "after the abort");
+            string target = Path.Combine(folder, "in");
+            System.IO.Directory.CreateDirectory(target);
+            Set(form, "tbTransferList", small);
+            StartTransfer(form);
+            Ui.WaitForForm(f => f is ServerStarted, "the server waits again");
+            System.Diagnostics.Process client = Peer("receive", port.ToString(), target);
+            Ui.Press(Ui.WaitForForm(IsProtocolMessage, "the protocol message"), DialogResult.OK);
+            Ui.Press(Ui.WaitForForm(f => f is TransferCompleted, "the transfer completes"), DialogResult.OK);
+            Assert.True(client.WaitForExit(30000));
+            Assert.Equal("checksum OK", client.StandardOutput.ReadToEnd().Trim());
+            Assert.Equal("after the abort", System.IO.File.ReadAllText(Path.Combine(target, "small.txt")));
         }
 
         static void Receive(Socket socket, int length)

@@ -9,12 +9,13 @@ namespace Tests
         [Fact]
         public void MedianAndTimeSmoothingFilterTheInnerVoxels()
         {
-            // 3x3x3: the centre's neighbourhood holds n*n for n = 0..26 in scrambled order.
+            // 3x3x3: the centre's neighbourhood holds n*n for n = 0..26 in scrambled order; 13*13
+            // is the median.
             Data data = KTest.NewData(3, 3, 3);
             float[] image = Enumerable.Range(0, 27).Select(n => (float)((n * 7 % 27) * (n * 7 % 27))).ToArray();
             float[] filtered = Enumerable.Repeat(-1f, 27).ToArray();
             K.Filter.Median(image, data, ref filtered);
-            Assert.Equal((144 + 169) / 2f, filtered[13]);
+            Assert.Equal(169f, filtered[13]);
             Assert.Equal(-1f, filtered[0]);
 
             // Three frames of 3x3x3; the centre voxel is 4, 8 and 20 over time.
@@ -65,6 +66,26 @@ namespace Tests
             SizeChange.XYZ(image, 1, 0.5, 1, tall, ref scaled);
             Assert.Equal(111.2f, scaled[Data.p(1, 2, 2, tall)], 3);
             Assert.Equal(111.7f, scaled[Data.p(1, 3, 2, tall)], 3);
+            // Half the slices, on the grid of the input: slice 3 reads slice 1.5.
+            SizeChange.XYZ(image, 1, 1, 0.5, tall, ref scaled);
+            Assert.Equal(112.15f, scaled[Data.p(1, 2, 3, tall)], 3);
+
+            // 30 degrees: output (-1, -1) from the centre samples (-0.366, -1.366), between -1 and
+            // 0 and between -2 and -1. a*a + 3*b*b is 13, 12 / 4, 3 at those corners, so the
+            // bilinear sample is 13 - 0.634 - 9 * 0.634 = 6.660.
+            Data square = KTest.NewData(8, 8, 1);
+            image = new float[64];
+            for (int b = 0; b < 8; b++)
+                for (int a = 0; a < 8; a++)
+                    image[Data.p(a, b, 0, square)] = (a - 4) * (a - 4) + 3 * (b - 4) * (b - 4);
+            rotated = new float[64];
+            Rotate.Z(image, 30, square, ref rotated);
+            Assert.Equal(6.660f, rotated[Data.p(3, 3, 0, square)], 3);
+            // The same plane as y and slice of a single column.
+            Data column = KTest.NewData(1, 8, 8);
+            rotated = new float[64];
+            Rotate.X(image, 30, column, ref rotated);
+            Assert.Equal(6.660f, rotated[Data.p(0, 3, 3, column)], 3);
         }
 
         [Fact]

@@ -296,8 +296,8 @@ namespace FastFileTransfer
             transferStatus = null;
             this.BeginInvoke(delegateEvent, 2, thargs); // Transfer started event
             // A short transfer can end before the dialog opens; it is refreshed and closed only
-            // once it is shown.
-            while (transferStatus == null || !transferStatus.Visible)
+            // once it is shown and its window handle exists.
+            while (transferStatus == null || !transferStatus.Visible || !transferStatus.IsHandleCreated)
                 Thread.Sleep(10);
             while (!sst.isCompleted())
             {

@@ -517,6 +517,8 @@ namespace FastFileTransfer
             bIsStarted = true;
 
             Socket handler = listener.Accept();
+            // Only one connection is served: the port is freed here, also for a transfer that is aborted.
+            listener.Close();
             sTransfer = handler;
 
             bIsConnected = true;
@@ -529,8 +531,6 @@ namespace FastFileTransfer
             {
                 Receive(handler, sFolder);
             }
-
-            listener.Close();
         }
 
         private void StartClient(bool bIsSender, TransferObject[] transferObjects, String sFolder)

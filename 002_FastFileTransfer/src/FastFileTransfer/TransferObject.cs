@@ -89,10 +89,12 @@ namespace FastFileTransfer
 
             pos += 13;
             tos = new TransferObject[iStringBytes];
+            if (bIsFile) iFiles = 1;
 
             for (int i = 0; i < iStringBytes; i++)
             {
                 tos[i] = new TransferObject(beginPath, data, ref pos);
+                iFiles += tos[i].getFiles();
             }
         }
 

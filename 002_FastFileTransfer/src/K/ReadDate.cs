@@ -54,9 +54,8 @@ namespace K
                                 }
                             }
                             temp.Sort();
-                            // Averages indices 12 and 13 of the 27 sorted neighbours; with
-                            // neighbour values 0..26 the result is 12.5.
-                            outimage[Data.p(i, j, k, frame, data)] = (temp[12] + temp[13]) / 2e0f;
+                            // The median of the 27 sorted neighbours is index 13.
+                            outimage[Data.p(i, j, k, frame, data)] = temp[13];
                         }
                     }
                     data.prog.Value = k + ((frame - 1) * data.slice);

@@ -17,7 +17,7 @@ namespace K
             data.prog.Value = 0;
 
             //変更後の格納場所を作る
-            outimage = new float[Data.p((int)(data.width * iscale), (int)(data.height * jscale), (int)(data.slice * kscale), data.maxframe, data)];
+            outimage = new float[Data.p(data.width, data.height, data.slice, data.maxframe, data)];
             float val;
             for (int frame = 1; frame <= data.maxframe; frame++)
             {

@@ -50,9 +50,9 @@ namespace K
                                 cz = (data.slice-2);
                             
                             int value_i1 = (int)System.Math.Floor(cx);
-                            int value_i2 = (int)System.Math.Floor(cx) + 1;
+                            int value_i2 = value_i1 + 1;
                             int value_j1 = (int)System.Math.Floor(cy);
-                            int value_j2 = (int)System.Math.Floor(cy) + 1;
+                            int value_j2 = value_j1 + 1;
                             // Interpolates along x in rows j1 and j2, then along y. Corners 10, 20
                             // / 30, 40 at fractions 0.5, 0.5 give a1 = 15, a2 = 35, val = 25.
                             double a1 = (inimage[Data.p(value_i2 + (data.width / 2), value_j1 + (data.height / 2), k, frame, data)] - inimage[Data.p(value_i1 + (data.width / 2), value_j1 + (data.height / 2), k, frame, data)]) * (cx - value_i1) + inimage[Data.p(value_i1 + (data.width / 2), value_j1 + (data.height / 2), k, frame, data)];
@@ -117,9 +117,9 @@ namespace K
                             if (cz >(data.slice/2) - 3)
                                 cz = (data.slice/2) - 3;
                             int value_k1 = (int)System.Math.Floor(cz);
-                            int value_k2 = (int)System.Math.Floor(cz) + 1;
+                            int value_k2 = value_k1 + 1;
                             int value_j1 = (int)System.Math.Floor(cy);
-                            int value_j2 = (int)System.Math.Floor(cy) + 1;
+                            int value_j2 = value_j1 + 1;
                             // Bilinear in slice then y: interpolates along slices in rows j1 and
                             // j2, then blends the rows by the y fraction.
                             double a1 = (inimage[Data.p(i, value_j1 + (data.height / 2), value_k2 + (data.slice/2), frame, data)] - inimage[Data.p(i, value_j1 + (data.height / 2), value_k1 + (data.slice / 2), frame, data)]) * (cz - value_k1) + inimage[Data.p(i, value_j1 + (data.height / 2), value_k1 + (data.slice / 2), frame, data)];

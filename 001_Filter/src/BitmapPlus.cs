@@ -76,12 +76,13 @@ namespace Filter
         {
             byte* ptr = (byte*)_img.Scan0;
 
-            // When the start lies past the end on an axis, the end is moved to the start, so the
-            // loops below only run upward from the first point.
+            // When the start lies right of the end, the two points are swapped, so the loops below
+            // run from left to right; the rows run from the smaller y to the larger.
             if (x1 > x2)
-                x2 = x1;
-            if (y1 > y2)
-                y2 = y1;
+            {
+                int t = x1; x1 = x2; x2 = t;
+                t = y1; y1 = y2; y2 = t;
+            }
 
             if (x1 != x2)
             {
@@ -92,7 +93,7 @@ namespace Filter
                 // column. Together they cover both steep and shallow lines without gaps.
                 for (int x = x1; x <= x2; x++)
                 {
-                    for (int y = y1; y <= y2; y++)
+                    for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                     {
                         if (x - x1 == (int)((y - y1) / steep))
                         {
@@ -103,7 +104,7 @@ namespace Filter
                         }
                     }
                 }
-                for (int y = y1; y <= y2; y++)
+                for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                 {
                     for (int x = x1; x <= x2; x++)
                     {
@@ -120,7 +121,7 @@ namespace Filter
             else if (x1 == x2)
             {
                 // With equal x the line is vertical, so only column x1 is written.
-                for (int y = y1; y <= y2; y++)
+                for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                 {
                     for (int x = x1; x <= x2; x++)
                     {
@@ -150,16 +151,17 @@ namespace Filter
             int y2 = p2.Y;
 
             if (x1 > x2)
-                x2 = x1;
-            if (y1 > y2)
-                y2 = y1;
+            {
+                int t = x1; x1 = x2; x2 = t;
+                t = y1; y1 = y2; y2 = t;
+            }
 
             if (x1 != x2)
             {
                 double steep = (double)(y2 - y1) / (x2 - x1);
                 for (int x = x1; x <= x2; x++)
                 {
-                    for (int y = y1; y <= y2; y++)
+                    for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                     {
                         if (x - x1 == (int)((y - y1) / steep))
                         {
@@ -170,7 +172,7 @@ namespace Filter
                         }
                     }
                 }
-                for (int y = y1; y <= y2; y++)
+                for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                 {
                     for (int x = x1; x <= x2; x++)
                     {
@@ -186,7 +188,7 @@ namespace Filter
             }
             else if (x1 == x2)
             {
-                for (int y = y1; y <= y2; y++)
+                for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                 {
                     for (int x = x1; x <= x2; x++)
                     {

@@ -182,6 +182,12 @@ namespace Tests
             }
             Set(form, "tbPort", "65535");
             Assert.True(StartEnabled(form));
+            foreach (string ip in new[] { "127.0.0", "127.0.0.256" })
+            {
+                Set(form, "tbIP", ip);
+                Assert.False(StartEnabled(form), ip);
+            }
+            Set(form, "tbIP", "127.0.0.1");
             Set(form, "tbBufferSize", "0");
             Assert.False(StartEnabled(form));
             Set(form, "tbBufferSize", "32");
@@ -239,15 +245,16 @@ namespace Tests
             Ui.Press(Ui.WaitForForm(IsProtocolMessage, "the protocol message"), DialogResult.OK);
             Form completed = Ui.WaitForForm(f => f is TransferCompleted || f is TransferCompletedChecksum, "the transfer completes");
             Assert.False(waiting.Visible);
+            // The completion dialog belongs to the window's thread, as the main window does.
+            Assert.False(Ui.Get(server, () => completed.InvokeRequired));
             Assert.True(client.WaitForExit(30000));
             Assert.Equal(serverSends ? "checksum OK" : "sent", client.StandardOutput.ReadToEnd().Trim());
             if (!serverSends)
                 Assert.Contains("The checksum is correct.", Label(completed));
             Ui.Press(completed, DialogResult.OK);
             Ui.WaitUntil(() => Status(server) == "Ready", "the server is ready");
-            // Either side counts the four files of the tree, the receiver from the received list;
-            // the empty file, which ends without a byte, is counted again when top.txt starts.
-            Assert.Equal(5, Ui.Field<iTransferStatus>(Ui.Field<TransferStatus>(server, "transferStatus"), "status").getTotalFiles());
+            // Either side counts the four files of the tree, the receiver from the received list.
+            Assert.Equal(4, Ui.Field<iTransferStatus>(Ui.Field<TransferStatus>(server, "transferStatus"), "status").getTotalFiles());
 
             Assert.Equal(big, System.IO.File.ReadAllBytes(Path.Combine(received, "src", "big.bin")));
             Assert.Equal("in the subfolder", System.IO.File.ReadAllText(Path.Combine(received, "src", "sub", "b.txt")));
@@ -271,10 +278,18 @@ namespace Tests
 
             MainForm form = Ui.Start(() => new MainForm());
             Setup(form, true, true, port, file);
-            StartTransfer(form);
-            Ui.WaitForForm(f => f is ServerStarted, "the server waits");
-            Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            peer.Connect(IPAddress.Loopback, port);
+            // The peer connects before the window's thread gets to show the waiting dialog.
+            Socket peer = null;
+            Ui.Do(form, () =>
+            {
+                Control<Button>(form, "buttonStartTransfer").PerformClick();
+                while (peer == null)
+                {
+                    try { peer = new TcpClient("127.0.0.1", port).Client; }
+                    catch (SocketException) { System.Threading.Thread.Sleep(10); }
+                }
+                System.Threading.Thread.Sleep(200);
+            });
             peer.Send(Encoding.ASCII.GetBytes("Init\u0001"));
             Receive(peer, 6);
             peer.Send(new byte[] { 0 });
@@ -316,6 +331,34 @@ namespace Tests
             Assert.True(client.WaitForExit(30000));
             Assert.Equal("checksum OK", client.StandardOutput.ReadToEnd().Trim());
             Assert.Equal("after the abort", System.IO.File.ReadAllText(Path.Combine(target, "small.txt")));
+        }
+
+        [Fact]
+        public void AReceiverWhoseSenderClosesMidFileReportsAnError()
+        {
+            string file = Path.Combine(folder, "a.bin");
+            System.IO.File.WriteAllBytes(file, new byte[1000]);
+            string target = Path.Combine(folder, "in");
+            System.IO.Directory.CreateDirectory(target);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            System.Diagnostics.Process client = Peer("receive", ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), target);
+            Socket sender = listener.AcceptSocket();
+            listener.Stop();
+
+            // The handshake, the block size, one file of 1000 bytes, then only 100 of them.
+            sender.Send(Encoding.ASCII.GetBytes("Init\u0001"));
+            Receive(sender, 6);
+            sender.Send(new byte[] { 0 });
+            sender.Send(new byte[] { 9 }.Concat(Encoding.ASCII.GetBytes("RENNOVIO ")).Concat(new byte[] { 0, 4 }).ToArray());
+            Receive(sender, 12);
+            byte[] header = new TransferObject(file).getBinaryData();
+            sender.Send(BitConverter.GetBytes(4096).Concat(BitConverter.GetBytes(1)).Concat(BitConverter.GetBytes(header.Length)).Concat(header).ToArray());
+            sender.Send(new byte[100]);
+            sender.Close();
+
+            Assert.True(client.WaitForExit(30000));
+            Assert.Equal("error: Error in transfer: The remote computer closed the connection", client.StandardOutput.ReadToEnd().Trim());
         }
 
         static void Receive(Socket socket, int length)

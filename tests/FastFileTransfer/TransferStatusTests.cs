@@ -31,6 +31,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AFolderUnderTheRootIsSentWithItsWholeName()
+        {
+            string folder = Path.Combine(Path.GetPathRoot(Path.GetTempPath()), "fft-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+                string target = KTest.NewFolder();
+                TransferObject received = new TransferObject(target, new TransferObject(folder).getBinaryData());
+                Assert.Equal(Path.Combine(target, Path.GetFileName(folder)), received.getSearchPath());
+                Assert.Equal(Path.Combine(target, Path.GetFileName(folder), "a.txt"), received.getTransferObjects()[0].getSearchPath());
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void TheTotalMayNotBeExceeded()
         {
             TransferStatusImplementation status = new TransferStatusImplementation(Base, 5, 1);

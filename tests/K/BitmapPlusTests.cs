@@ -26,7 +26,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LinesAreDrawnFromTheFirstPointUpward()
+        public void LinesAreDrawnBetweenTheirPointsWhicheverComesFirst()
         {
             Filter.BitmapPlus bmp = new Filter.BitmapPlus(new Bitmap(5, 4));
             bmp.BeginAccess();
@@ -35,13 +35,22 @@ namespace Tests
             bmp.EndAccess();
             Assert.Equal("0,0 1,0 2,1 3,1 4,2", Marked(bmp));
 
+            bmp = new Filter.BitmapPlus(new Bitmap(5, 4));
+            bmp.BeginAccess();
+            // The same line from its end, and one falling to the right from (0, 3) to (3, 0).
+            bmp.DrawLine(4, 2, 0, 0, Color.Red);
+            bmp.DrawLine(0, 3, 3, 0, Color.Red);
+            bmp.EndAccess();
+            Assert.Equal("0,0 1,0 3,0 2,1 3,1 1,2 4,2 0,3", Marked(bmp));
+
             bmp = new Filter.BitmapPlus(5, 4);
             bmp.BeginAccess();
-            // Vertical, through points; an end left of the start is moved onto the start.
+            // Through points: vertical, right to left, and from lower right to upper left.
             bmp.DrawLine(new System.Drawing.Point(3, 1), new System.Drawing.Point(3, 3), Color.Red);
             bmp.DrawLine(new System.Drawing.Point(1, 0), new System.Drawing.Point(0, 0), Color.Red);
+            bmp.DrawLine(new System.Drawing.Point(2, 3), new System.Drawing.Point(0, 1), Color.Red);
             bmp.EndAccess();
-            Assert.Equal("1,0 3,1 3,2 3,3", Marked(bmp));
+            Assert.Equal("0,0 1,0 0,1 3,1 1,2 3,2 2,3 3,3", Marked(bmp));
         }
     }
 }

@@ -98,6 +98,9 @@ namespace Tests
             hp.trim1[0].i = 1;
             Assert.Equal(5, K.File.GetOneSideProjImage(series, "L", hp, data, new int[2])[1]);
             Assert.Equal(1, K.File.GetOneSideProjImage(series, "R", hp, data, new int[2])[1]);
+            // No column lies right of the last one.
+            hp.trim1[0].i = 3;
+            Assert.Equal(0, K.File.GetOneSideProjImage(series, "L", hp, data, new int[2])[1]);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Tests
         /// One slice in explicit VR little endian, without preamble: the elements K reads, then
         /// 16-bit pixels.
         /// </summary>
-        static byte[] Slice(int instance, int width, int height, string intercept, string slope, short[] pixels)
+        static byte[] Slice(int instance, int width, int height, string intercept, string slope, short[] pixels, string spacing = "2.5\\2.5", int frames = 0)
         {
             List<byte> file = new List<byte>();
             Element(file, 0x0008, 0x0020, "DA", "20240305");
@@ -22,9 +22,15 @@ namespace Tests
             Element(file, 0x0010, 0x1030, "DS", "62.5");
             Element(file, 0x0018, 0x0050, "DS", "3.0");
             Element(file, 0x0020, 0x0013, "IS", instance.ToString());
+            if (frames > 0)
+            {
+                // The frame count, then the frame increment pointer, which names the tag (0018,1063).
+                file.AddRange(Tag(0x0028, 0x0008, "US", 2)); file.AddRange(System.BitConverter.GetBytes((ushort)frames));
+                file.AddRange(Tag(0x0028, 0x0009, "AT", 4)); file.AddRange(System.BitConverter.GetBytes((ushort)0x0018)); file.AddRange(System.BitConverter.GetBytes((ushort)0x1063));
+            }
             file.AddRange(Tag(0x0028, 0x0010, "US", 2)); file.AddRange(System.BitConverter.GetBytes((ushort)height));
             file.AddRange(Tag(0x0028, 0x0011, "US", 2)); file.AddRange(System.BitConverter.GetBytes((ushort)width));
-            Element(file, 0x0028, 0x0030, "DS", "2.5\\2.5");
+            Element(file, 0x0028, 0x0030, "DS", spacing);
             Element(file, 0x0028, 0x1052, "DS", intercept);
             Element(file, 0x0028, 0x1053, "DS", slope);
             file.AddRange(System.BitConverter.GetBytes((ushort)0x7fe0));
@@ -85,6 +91,17 @@ namespace Tests
             Assert.Equal(2 * 321 + 5, image[Data.p(1, 2, 2, data)]);
             Assert.Equal(2 * 333 + 5, data.max);
             Assert.Equal(0, data.min);
+        }
+
+        [Fact]
+        public void HeaderOfASingleMultiFrameFileKeepsItsSpacingAndFrameCount()
+        {
+            string folder = KTest.NewFolder();
+            System.IO.File.WriteAllBytes(Path.Combine(folder, "IM.dcm"), Slice(1, 4, 4, "0", "1", new short[16], "2\\2.5", 3));
+            Data data = KTest.NewData(0, 0, 0);
+            DICOM.CheckInfo(new DirectoryInfo(folder).GetFiles(), data);
+            Assert.Equal(new[] { 4, 4, 1, 3 }, new[] { data.width, data.height, data.slice, data.maxframe });
+            Assert.Equal(new[] { 2.0, 2.5 }, new[] { data.pixsize.x, data.pixsize.y });
         }
 
         [Fact]

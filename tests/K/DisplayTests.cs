@@ -95,15 +95,17 @@ namespace Tests
             Assert.Equal(Color.FromArgb(148, 68, 68), KTest.Pixel(picbox, 0, 2));
             Assert.Equal(Color.FromArgb(72, 72, 152), KTest.Pixel(picbox, 1, 2));
 
-            // Label n adds 20 * ((n-1) % 4) to red, 20 * ((n-1) / 4 % 4) to blue, 20 * ((n-1) / 16) to green.
+            // Label n adds 20 * ((n-1) % 4) to red, 20 * ((n-1) / 4 % 4) to blue, 20 * ((n-1) / 16 % 4) to green.
             int[,] labels = new int[1, 16];
             labels[0, 8] = 7;
             labels[0, 9] = 1;
             labels[0, 10] = 20;
+            labels[0, 11] = 70;
             Disp.ImagesColorROI(volume, labels, picbox, data);
             Assert.Equal(Color.FromArgb(108, 68, 88), KTest.Pixel(picbox, 0, 2));
             Assert.Equal(KTest.Gray(72), KTest.Pixel(picbox, 1, 2));
             Assert.Equal(Color.FromArgb(135, 95, 75), KTest.Pixel(picbox, 0, 3));
+            Assert.Equal(Color.FromArgb(98, 78, 98), KTest.Pixel(picbox, 1, 3));
 
             data.xn = 4;
             data.yn = 4;

@@ -69,6 +69,9 @@ namespace Tests
             // Half the slices, on the grid of the input: slice 3 reads slice 1.5.
             SizeChange.XYZ(image, 1, 1, 0.5, tall, ref scaled);
             Assert.Equal(112.15f, scaled[Data.p(1, 2, 3, tall)], 3);
+            // Half the width: column 3 reads x = 1.5.
+            SizeChange.XYZ(Linear(data), 0.5, 1, 1, data, ref scaled);
+            Assert.Equal(117f, scaled[Data.p(3, 2, 0, data)], 3);
 
             // 30 degrees: output (-1, -1) from the centre samples (-0.366, -1.366), between -1 and
             // 0 and between -2 and -1. a*a + 3*b*b is 13, 12 / 4, 3 at those corners, so the
@@ -86,6 +89,9 @@ namespace Tests
             rotated = new float[64];
             Rotate.X(image, 30, column, ref rotated);
             Assert.Equal(6.660f, rotated[Data.p(0, 3, 3, column)], 3);
+            // A single slice scaled in y: row 3 reads b = 1.5, between 27 and 12 at a = 4.
+            SizeChange.XYZ(image, 1, 0.5, 1, square, ref scaled);
+            Assert.Equal(19.5f, scaled[Data.p(4, 3, 0, square)], 3);
         }
 
         [Fact]
@@ -113,6 +119,10 @@ namespace Tests
             float[] mirrored = new float[64];
             K.File.Invasionk(image, column, ref mirrored);
             Assert.Equal(Enumerable.Range(0, 64).Select(n => (float)(63 - n)), mirrored);
+            column.slice = 3;
+            mirrored = new float[3];
+            K.File.Invasionk(new float[] { 1, 2, 3 }, column, ref mirrored);
+            Assert.Equal(new float[] { 3, 2, 1 }, mirrored);
         }
     }
 }

@@ -45,19 +45,21 @@ namespace Tests
         [Fact]
         public void OneRoiIsSplitAtTheFirstCutThatSeparatesIt()
         {
-            // Row 1 of each of 5 slices: two bright pairs joined by a 600 bridge under a max of 1000.
+            // Row 1 of slices 0..3: two bright pairs joined by a 600 bridge under a max of 1000.
+            // Slice 4 holds one piece of 700, which never splits and is gone above a cut of 700.
             Data data = KTest.NewData(7, 3, 5);
             float[] image = new float[105];
             for (int k = 0; k < 5; k++)
             {
-                float[] row = { 0, 1000, 1000, 600, 1000, 1000, 0 };
+                float[] row = k < 4 ? new float[] { 0, 1000, 1000, 600, 1000, 1000, 0 } : new float[] { 0, 700, 700, 700, 700, 700, 0 };
                 for (int i = 0; i < 7; i++) image[Data.p(i, 1, k, data)] = row[i];
             }
             int[] roi = Enumerable.Repeat(1, 105).ToArray();
-            int[] divided = new int[105];
+            int[] divided = Enumerable.Repeat(9, 105).ToArray();
             Seek.SetTwoROIformOneROI(image, roi, 2, data, ref divided);
-            for (int k = 0; k < 5; k++)
+            for (int k = 0; k < 4; k++)
                 Assert.Equal(new[] { 0, 1, 1, 0, 1, 1, 0 }, Row(divided, data, 1, k));
+            Assert.Equal(Enumerable.Repeat(9, 7), Row(divided, data, 1, 4));
         }
 
         [Fact]
@@ -119,6 +121,13 @@ namespace Tests
             Assert.Equal(0, troi[Data.p(30, 40, 1, data)]);
             Assert.Equal(0, troi[Data.p(50, 10, 1, data)]);
             Assert.Equal(0, troi[Data.p(5, 5, 0, data)]);
+
+            // trim1 (55, 1) lies far above trim2 (50, 60): no column up to 63 is far enough, so
+            // the centre falls back to column 63 on trim2's row.
+            hp.tapex1 = hp.tbase1 = new K.Point { i = 54, j = 0, k = 1 };
+            hp.tapex2 = hp.tbase2 = new K.Point { i = 49, j = 59, k = 1 };
+            ROI.TrimRVROI(roi, hp, data, ref troi);
+            Assert.Equal(new[] { 63, 60 }, new[] { hp.center[1].i, hp.center[1].j });
         }
 
         [Fact]

@@ -11,13 +11,15 @@ namespace Peer
     /// Test helper: the other side of a transfer, in a process of its own as a second copy of the
     /// program would be. It runs SynchronousSocketTransfer as a client on 127.0.0.1 and answers
     /// the handshake's message box. Arguments: send|receive port (files and folders | folder).
-    /// Prints "sent", "checksum OK" or "checksum wrong" and exits with 0 once the transfer is done.
+    /// Prints "sent", "checksum OK" or "checksum wrong" and exits with 0 once the transfer is done,
+    /// or prints the error and exits with 1.
     /// </summary>
     class Program : ReportError<string>
     {
         public void ReportError(string message)
         {
             Console.WriteLine("error: " + message);
+            Environment.Exit(1);
         }
 
         [STAThread]

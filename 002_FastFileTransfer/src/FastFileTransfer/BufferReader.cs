@@ -119,6 +119,8 @@ namespace FastFileTransfer
             finally
             {
                 bCompleted = true;
+                // Wakes a GetBuffer that waits on an empty queue, so it sees the end.
+                mreDataBuffered.Set();
                 br.Close();
             }
         }

@@ -26,9 +26,14 @@ namespace FastFileTransfer
             th.Start();
         }
 
+        /// <summary>
+        /// Lets the writer thread write out the queued blocks and close the file, then waits for it.
+        /// </summary>
         public void Terminate()
         {
-            th.Abort();
+            bCompleted = true;
+            mreDataBuffered.Set();
+            th.Join();
         }
 
         public void AddBuffer(byte[] data)

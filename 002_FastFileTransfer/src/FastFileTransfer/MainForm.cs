@@ -204,10 +204,10 @@ namespace FastFileTransfer
         {
             // The block size is entered in KB and the buffer in MB, and the buffer is counted in
             // whole blocks, never fewer than 10. For example, 128 KB and 32 MB give 131072 bytes
-            // and 256 blocks, while 1024 KB and 8 MB give 8 blocks, raised to 10. A buffer of 2048
-            // MB or more wraps the int product.
+            // and 256 blocks, while 1024 KB and 8 MB give 8 blocks, raised to 10. The product is
+            // taken in long, so a buffer of 2048 MB or more does not wrap.
             int blockSize = int.Parse(tbBlockSize.Text) * 1024;
-            int blocksInBuffer = Math.Max(10, int.Parse(tbBufferSize.Text) * 1024 * 1024 / blockSize);
+            int blocksInBuffer = (int)Math.Max(10, (long)int.Parse(tbBufferSize.Text) * 1024 * 1024 / blockSize);
             byte[] FromStringIP = SplitIP();
             uint BlockBufferSize = (uint)blocksInBuffer;
 
@@ -232,10 +232,14 @@ namespace FastFileTransfer
 
             // sst.Start runs the transfer on its own thread. TransferHandler polls it from a
             // second thread and drives the dialogs.
+            // Both threads run in the background, so closing the main window ends the program
+            // also while the server still waits for a client.
             Thread t = new Thread(new ThreadStart(sst.Start));
+            t.IsBackground = true;
             t.Start();
 
             Thread tHandler = new Thread(new ParameterizedThreadStart(TransferHandler));
+            tHandler.IsBackground = true;
             tHandler.Start(new TransferHandlerArgument(sst, BlockBufferSize));
         }
         #endregion
@@ -273,8 +277,12 @@ namespace FastFileTransfer
                 // BeginInvoke is used because Event shows a modal dialog. Invoke would block this
                 // thread until the dialog closed, but this thread is the one that closes it once a
                 // client connects.
+                serverStarted = null;
                 this.BeginInvoke(delegateEvent, 1, null); // Server started event
                 while (!sst.isConnected())
+                    Thread.Sleep(10);
+                // A client can connect before the dialog opens; it is closed once it is shown.
+                while (serverStarted == null || !serverStarted.Visible || !serverStarted.IsHandleCreated)
                     Thread.Sleep(10);
                 serverStarted.Invoke(serverStarted.delegateClose);
             }
@@ -311,25 +319,33 @@ namespace FastFileTransfer
                 catch (System.InvalidOperationException) // Form aborted
                 {
                     CompletedByAbort = true;
-                    tsStatusLabel.Text = "Transmission aborted by user.";
+                    this.Invoke(new MethodInvoker(() => tsStatusLabel.Text = "Transmission aborted by user."));
                 }
             }
             // After an abort there is no status form to close and no completion dialog is shown.
+            // The dialogs and the status label belong to the window's thread, so they are shown
+            // and set there.
             if (!CompletedByAbort)
             {
                 transferStatus.Invoke(transferStatus.delegateClose);
                 if (rbIsSenderYes.Checked)
                 {
-                    TransferCompleted tc = new TransferCompleted();
-                    tc.ShowDialog();
-                    tsStatusLabel.Text = "Ready";
+                    this.Invoke(new MethodInvoker(() =>
+                    {
+                        TransferCompleted tc = new TransferCompleted();
+                        tc.ShowDialog();
+                        tsStatusLabel.Text = "Ready";
+                    }));
                 }
                 else
                 {
                     // Only the receiving side has a checksum result to show.
-                    TransferCompletedChecksum tcc = new TransferCompletedChecksum(sst.isChecksumOK());
-                    tcc.ShowDialog();
-                    tsStatusLabel.Text = sst.isChecksumOK() ? "Ready" : "Error: Checksum not correct.";
+                    this.Invoke(new MethodInvoker(() =>
+                    {
+                        TransferCompletedChecksum tcc = new TransferCompletedChecksum(sst.isChecksumOK());
+                        tcc.ShowDialog();
+                        tsStatusLabel.Text = sst.isChecksumOK() ? "Ready" : "Error: Checksum not correct.";
+                    }));
                 }
             }
         }
@@ -406,6 +422,8 @@ namespace FastFileTransfer
             try
             {
                 int port = int.Parse(tbPort.Text);
+                // The address must have four parts of 0 to 255, as Start transfer reads it.
+                SplitIP();
                 if (rbIsSenderYes.Checked)
                 {
                     if (tbIP.Text != "" && port <= 65535 && port >= 0 && int.Parse(tbBufferSize.Text) > 0 &&

@@ -40,13 +40,13 @@ namespace FastFileTransfer
             Console.Write(NumToString(100 * (1 - (double)(*lValue) / lTotal), 3, 2, true) + "%");
 
             Console.CursorLeft = cols[1];
-            Console.WriteLine(SynchronousSocketTransfer.Size(*lValue).PadLeft(7));
+            Console.Write(SynchronousSocketTransfer.Size(*lValue).PadLeft(7));
 
             Console.CursorLeft = cols[2];
             DateTime now = DateTime.Now;
             long lValueTmp = *lValue;
             dSpeed = ((double)(lLastValue - lValueTmp)) / now.Subtract(dt).TotalMilliseconds / 8 + dSpeed * 7 / 8;
-            Console.WriteLine(SynchronousSocketTransfer.Size((long)(1000 * dSpeed)).PadLeft(7) + "/s");
+            Console.Write(SynchronousSocketTransfer.Size((long)(1000 * dSpeed)).PadLeft(7) + "/s");
             lLastValue = lValueTmp;
             dt = now;
 

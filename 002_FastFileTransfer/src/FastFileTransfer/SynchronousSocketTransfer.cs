@@ -114,7 +114,14 @@ namespace FastFileTransfer
         {
             byte[] result = new byte[length];
 
-            for (int i = 0; i < result.Length; i += s.Receive(result, i, length - i, SocketFlags.None)) { }
+            for (int i = 0; i < result.Length; )
+            {
+                int received = s.Receive(result, i, length - i, SocketFlags.None);
+                // Receive returns 0 once the remote computer has closed the connection.
+                if (received == 0)
+                    Error("Error in transfer: The remote computer closed the connection", s);
+                i += received;
+            }
 
             return result;
         }
@@ -140,6 +147,8 @@ namespace FastFileTransfer
                     while (receivedBytes < buf.Length)
                     {
                         int tmp = handler.Receive(buf, receivedBytes, buf.Length - receivedBytes, SocketFlags.None);
+                        if (tmp == 0)
+                            Error("Error in transfer: The remote computer closed the connection", handler);
                         receivedBytes += tmp;
                         tsiStatus.addTransferedBytes(tmp);
                     }
@@ -413,8 +422,7 @@ namespace FastFileTransfer
                 RecTransferObject(handler, transferObjects[i], checksum);
             }
 
-            data = new byte[4];
-            for (int i = 0; i < data.Length; i += handler.Receive(data, i, data.Length - i, SocketFlags.None)) { }
+            data = RecBuf(handler, 4);
             uint uiCheckSum = BitConverter.ToUInt32(data, 0);
 
             data = new byte[1];
@@ -460,18 +468,20 @@ namespace FastFileTransfer
                 }
                 StartClient(bIsSender, toTransferObjects, sFolder);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                if (!bIsAborted)
-                    throw;
-
-                // Abort closed the socket under the transfer: the buffer thread of the file in
-                // progress is ended here, where no further file can start.
+                // Abort closed the socket under the transfer, or the transfer failed: the buffer
+                // thread of the file in progress is ended here, where no further file can start.
                 Value<uint> buffer = (tsiStatus == null) ? null : tsiStatus.getBufferUse();
                 if (buffer is BufferReader)
                     ((BufferReader)buffer).Terminate();
                 if (buffer is BufferWriter)
                     ((BufferWriter)buffer).Terminate();
+
+                // Error has reported its own message; any other failure is reported here. The
+                // transfer thread then ends, and the status dialog's Abort closes the transfer.
+                if (!bIsAborted && e.GetType() != typeof(Exception))
+                    reportError.ReportError(e.Message);
             }
         }
 

@@ -128,8 +128,9 @@ namespace FastFileTransfer
             if (bIsFile) return getBinaryData(searchPath.Length - Path.GetFileName(searchPath).Length);
             string s = (Path.GetDirectoryName(searchPath));
             int i = 3;
+            // A parent that is a drive or the root already ends with the separator.
             if (s != null)
-                i = s.Length + 1;
+                i = s.Length + (s.EndsWith(Path.DirectorySeparatorChar.ToString()) ? 0 : 1);
             return getBinaryData(i);
         }
 

@@ -64,8 +64,10 @@ namespace FastFileTransfer
             if (lTotalTransfered != (lTotalTransferedBackup + lCurFileSize))
                 throw new Exception("Mismatch in file size: The number of transfered bytes does not equal the file size (" + getCurrentFilePath() + ")");
 
+            // An empty file never reports bytes, so it is still in progress here although the
+            // check above found it complete: it is counted as transferred now.
             if (this.bFileInProgress)
-                iTotalFiles++; // Something is wrong the next called this method without the previous call telling that the file was done!
+                iFilesTransfered++;
 
             bFileInProgress = true;
             this.sFullPath = fullPath;

@@ -20,7 +20,7 @@ namespace K
             string str = "";
             data.prog.Maximum = data.slice;
             data.filename = f[0].FullName;
-            BinaryReader br = new BinaryReader(new FileStream(f[1].FullName, FileMode.Open, FileAccess.Read));
+            BinaryReader br = new BinaryReader(new FileStream(f[0].FullName, FileMode.Open, FileAccess.Read));
             br.BaseStream.Seek(0, SeekOrigin.Begin);        //先頭から読み込み
 
 
@@ -68,7 +68,8 @@ namespace K
                                         size = charbuf[2] + charbuf[3] * 256;
                                         if (100 < size) { br.BaseStream.Position = now; break; }
                                     }
-                                    data.maxframe = br.ReadInt16();    //フレームの次元数取得
+                                    // The frame increment pointer names a tag; the frame count stays.
+                                    br.ReadInt16();    //フレームの次元数取得
 
                                     break;
 
@@ -124,14 +125,16 @@ namespace K
 
                                     }
 
-                                    for (int j = 0; j < size / 2 - 1; j++)
+                                    // The two values are split at their backslash.
+                                    int separator = Array.IndexOf(chartmp, '\\', 0, size);
+                                    for (int j = 0; j < separator; j++)
                                     {
                                         str += chartmp[j].ToString();
                                     }
                                     data.pixsize.x = double.Parse(str);
 
                                     str = "";
-                                    for (int j = size / 2; j < size; j++)
+                                    for (int j = separator + 1; j < size; j++)
                                     {
                                         str += chartmp[j].ToString();
                                     }

@@ -381,10 +381,10 @@ namespace K {
                             var pixX = pix * (255 - 80) / 255;
                             pixR = pixX + 20 * (num % 4);
                             pixB = pixX + 20 * ((num / 4) % 4);
-                            // For labels 1..64 each offset is 0, 20, 40 or 60, so the channels
-                            // stay within 0..235. Example: label 7 gives num 6, which adds 40 to
-                            // red, 20 to blue and 0 to green.
-                            pixG = pixX + 20 * (num / 16 - num / 64 * 16);
+                            // Each offset is 0, 20, 40 or 60, so the channels stay within 0..235;
+                            // from label 65 on the steps repeat. Example: label 7 gives num 6,
+                            // which adds 40 to red, 20 to blue and 0 to green.
+                            pixG = pixX + 20 * (num / 16 - num / 64 * 4);
                         }
                         Color col = Color.FromArgb(pixR, pixG, pixB);
                         bmpd.SetPixel(i + smoveX, j + smoveY, col);
@@ -573,12 +573,12 @@ namespace K {
             int[] peak = new int[data.height * data.slice];
             for (var k = 0; k < data.slice; k++) {
                 for (var j = 0; j < data.height; j++) {
-                    var maxVal = 0;
+                    float maxVal = 0;
                     // Frame 0 is never a peak candidate. The strict > keeps the earliest frame on
                     // ties, and peak stays 0 when no value exceeds 0.
                     for (var f = 1; f <= data.maxframe; f++) {
                         if (image[j + k * data.height + f * data.height * data.slice] > maxVal) {
-                            maxVal = (int)image[j + k * data.height + f * data.height * data.slice];
+                            maxVal = image[j + k * data.height + f * data.height * data.slice];
                             peak[j + k * data.height] = f;
                         }
                     }
@@ -1058,6 +1058,7 @@ namespace K {
             grp.DrawString(strBuf, fnt, Brushes.White, baraX, baraY - 40);
 
             grp.Dispose();                                      //オブジェクト解放
+            fnt.Dispose();
         }
 
 
@@ -2032,6 +2033,7 @@ namespace K {
                 grp.DrawString(strBuf, fnt, Brushes.White, baraX, baraY - 40);
 
                 grp.Dispose();                                      //オブジェクト解放
+                fnt.Dispose();
             }
         }
     }

@@ -49,6 +49,7 @@ namespace K
                 g.DrawLine(pen, (float)i / (float)nframe * width, (float)count[i] / (float)max * height, (float)(i + 1) / (float)nframe * width, (float)count[i + 1] / (float)max * height);
             }
             g.Dispose();
+            pen.Dispose();
         }
     }
 }

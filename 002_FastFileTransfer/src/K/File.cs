@@ -353,8 +353,8 @@ for( int i = 1;i < data. maxframe;i++)
 {
 	str+=data. framed[i] + ",";
 }
-// When maxframe is 1 or less, a single 0 is written, even if framed[1] holds a value.
-if (data.maxframe > 1)str+=data.framed[data.maxframe] + ";;";
+// When maxframe is 0, a single 0 is written.
+if (data.maxframe > 0)str+=data.framed[data.maxframe] + ";;";
 else str += "0;;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
 
@@ -363,7 +363,7 @@ for( int i = 1;i < data. maxframe;i++)
 {
 	str+=data. framest[i] + ",";
 }
-if (data.maxframe > 1)str+=data.framest[data.maxframe] + ";;";
+if (data.maxframe > 0)str+=data.framest[data.maxframe] + ";;";
 else str += "0;;";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
 str = "PixelFormat=Float;;";
@@ -794,8 +794,8 @@ for( z = 0;z <data. slice;z++)
 	{
 		for( x = 0;x < data. width;x++)
 		{
-			// Slices are mirrored about 63, which assumes 64 slices.
-			outimage[Data.p(x,y,z,k,data)]= inimage[Data.p(x,y,63-z,k,data)];
+			// Slices are mirrored: the first becomes the last.
+			outimage[Data.p(x,y,z,k,data)]= inimage[Data.p(x,y,data. slice-1-z,k,data)];
 		}
 	}
 }
@@ -837,8 +837,8 @@ for( k = 1;k <= data. maxframe;k++)
 					cnt++;
 				}
 			}
-			// When no column lies on the chosen side, cnt is 0 and integer division by zero
-			// throws.
+			// When no column lies on the chosen side, cnt is 0 and the value stays 0.
+			if( cnt!=0)
 			outimage[j+ i * data. height + k * data. height * data. slice]/= cnt;
 		}
 	}

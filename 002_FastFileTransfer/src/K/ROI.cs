@@ -120,9 +120,9 @@ namespace K
                 // centre.
                 for (int i = hp.trim2[k].i; i < 64; i++)
                 {
-                    // center starts at (0,0) on line 48, so this branch only runs when i already
-                    // equals 63. It cannot record a fallback centre before the loop ends.
-                    if (hp.center[k].i == 63) 
+                    // At the last column the centre falls back to (63, trim2.j), unless that column
+                    // meets the condition below.
+                    if (i == 63) 
                     {
                         hp.center[k].i = 63; hp.center[k].j = hp.trim2[k].j;
                     }

@@ -266,10 +266,9 @@ namespace K
                         }
                     }
                     roi2 = new int[data.width, data.height];
-                    // With no masked pixel the seed stays at (0,0) and never spreads from the
-                    // border. The counts then compare 0 against 1, and an all-zero slice is
-                    // written.
-                    roi2[m, n] = 1;
+                    // With no masked pixel nothing is seeded, both counts are 0 and the slice is
+                    // not split at this cut.
+                    roi2[m, n] = pixelROI[m, n];
                     while (true)
                     {
                         int isnew = 0;

@@ -133,7 +133,8 @@ namespace Tests
             ChooseTree();
             Period("0", "1", "0", "0");
             Ui.Do(form, () => Ui.Field<Button>(form, "find_button").PerformClick());
-            Ui.WaitUntil(() => Ui.Get(form, () => Ui.Field<Button>(form, "button_Stop").Enabled), "the search runs");
+            // The search is under way once it shows its first folder.
+            Ui.WaitUntil(() => Ui.Get(form, () => Ui.Field<Button>(form, "button_Stop").Enabled) && Text("find_textBox").Contains("Files found: "), "the search runs");
             Ui.Do(form, () => Ui.Field<Button>(form, "button_Stop").PerformClick());
             Ui.WaitUntil(() => Text("find_textBox").Contains(" among "), "the search ends");
             string text = Text("find_textBox");

@@ -290,11 +290,7 @@ namespace Tests
                 }
                 System.Threading.Thread.Sleep(200);
             });
-            peer.Send(Encoding.ASCII.GetBytes("Init\u0001"));
-            Receive(peer, 6);
-            peer.Send(new byte[] { 0 });
-            peer.Send(new byte[] { 9 }.Concat(Encoding.ASCII.GetBytes("RENNOVIO ")).Concat(new byte[] { 0, 4 }).ToArray());
-            Receive(peer, 12);
+            Handshake(peer);
             Ui.Press(Ui.WaitForForm(IsProtocolMessage, "the protocol message"), DialogResult.OK);
 
             TransferStatus statusDialog = (TransferStatus)Ui.WaitForForm(f => f is TransferStatus, "the status dialog");
@@ -347,11 +343,7 @@ namespace Tests
             listener.Stop();
 
             // The handshake, the block size, one file of 1000 bytes, then only 100 of them.
-            sender.Send(Encoding.ASCII.GetBytes("Init\u0001"));
-            Receive(sender, 6);
-            sender.Send(new byte[] { 0 });
-            sender.Send(new byte[] { 9 }.Concat(Encoding.ASCII.GetBytes("RENNOVIO ")).Concat(new byte[] { 0, 4 }).ToArray());
-            Receive(sender, 12);
+            Handshake(sender);
             byte[] header = new TransferObject(file).getBinaryData();
             sender.Send(BitConverter.GetBytes(4096).Concat(BitConverter.GetBytes(1)).Concat(BitConverter.GetBytes(header.Length)).Concat(header).ToArray());
             sender.Send(new byte[100]);
@@ -359,6 +351,18 @@ namespace Tests
 
             Assert.True(client.WaitForExit(30000));
             Assert.Equal("error: Error in transfer: The remote computer closed the connection", client.StandardOutput.ReadToEnd().Trim());
+        }
+
+        /// <summary>
+        /// Agrees with the program on the protocol, as the other copy of the program does.
+        /// </summary>
+        static void Handshake(Socket socket)
+        {
+            socket.Send(Encoding.ASCII.GetBytes("Init\u0001"));
+            Receive(socket, 6);
+            socket.Send(new byte[] { 0 });
+            socket.Send(new byte[] { 9 }.Concat(Encoding.ASCII.GetBytes("RENNOVIO ")).Concat(new byte[] { 0, 4 }).ToArray());
+            Receive(socket, 12);
         }
 
         static void Receive(Socket socket, int length)

@@ -88,14 +88,14 @@ namespace Filter
             {
                 // This is the slope as rise over run. For example, from (0,0) to (4,2) it is 2/4 =
                 // 0.5.
-                double steep = (double)(y2 - y1) / (x2 - x1);
+                double slope = (double)(y2 - y1) / (x2 - x1);
                 // This pass picks one x for each row, and the next pass picks one y for each
                 // column. Together they cover both steep and shallow lines without gaps.
                 for (int x = x1; x <= x2; x++)
                 {
                     for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                     {
-                        if (x - x1 == (int)((y - y1) / steep))
+                        if (x - x1 == (int)((y - y1) / slope))
                         {
                             int idx = x * 3 + _img.Stride * y;
                             *(ptr + idx + 0) = col.B;
@@ -108,7 +108,7 @@ namespace Filter
                 {
                     for (int x = x1; x <= x2; x++)
                     {
-                        if (y == y1 + (int)(steep * (x - x1)))
+                        if (y == y1 + (int)(slope * (x - x1)))
                         {
                             int idx = x * 3 + _img.Stride * y;
                             *(ptr + idx + 0) = col.B;
@@ -158,12 +158,12 @@ namespace Filter
 
             if (x1 != x2)
             {
-                double steep = (double)(y2 - y1) / (x2 - x1);
+                double slope = (double)(y2 - y1) / (x2 - x1);
                 for (int x = x1; x <= x2; x++)
                 {
                     for (int y = System.Math.Min(y1, y2); y <= System.Math.Max(y1, y2); y++)
                     {
-                        if (x - x1 == (int)((y - y1) / steep))
+                        if (x - x1 == (int)((y - y1) / slope))
                         {
                             int idx = x * 3 + _img.Stride * y;
                             *(ptr + idx + 0) = col.B;
@@ -176,7 +176,7 @@ namespace Filter
                 {
                     for (int x = x1; x <= x2; x++)
                     {
-                        if (y == y1 + (int)(steep * (x - x1)))
+                        if (y == y1 + (int)(slope * (x - x1)))
                         {
                             int idx = x * 3 + _img.Stride * y;
                             *(ptr + idx + 0) = col.B;

@@ -209,7 +209,6 @@ namespace FastFileTransfer
             int blockSize = int.Parse(tbBlockSize.Text) * 1024;
             int blocksInBuffer = (int)Math.Max(10, (long)int.Parse(tbBufferSize.Text) * 1024 * 1024 / blockSize);
             byte[] FromStringIP = SplitIP();
-            uint BlockBufferSize = (uint)blocksInBuffer;
 
             SynchronousSocketTransfer sst = new SynchronousSocketTransfer(rbIsServerYes.Checked,
                 new System.Net.IPAddress(FromStringIP), ushort.Parse(tbPort.Text), blockSize, blocksInBuffer, this);
@@ -240,7 +239,7 @@ namespace FastFileTransfer
 
             Thread tHandler = new Thread(new ParameterizedThreadStart(TransferHandler));
             tHandler.IsBackground = true;
-            tHandler.Start(new TransferHandlerArgument(sst, BlockBufferSize));
+            tHandler.Start(new TransferHandlerArgument(sst, (uint)blocksInBuffer));
         }
         #endregion
 
@@ -297,7 +296,7 @@ namespace FastFileTransfer
             // TransferStatus is built from this object, so the status dialog can only open once it
             // exists.
             while (sst.getITransferStatus() == null)
-                Thread.Sleep(10); ;
+                Thread.Sleep(10);
             
             // This is asynchronous for the same reason. The dialog stays modal while this loop
             // refreshes it every 500 ms.

@@ -146,11 +146,11 @@ namespace FastFileTransfer
                     int receivedBytes = 0;
                     while (receivedBytes < buf.Length)
                     {
-                        int tmp = handler.Receive(buf, receivedBytes, buf.Length - receivedBytes, SocketFlags.None);
-                        if (tmp == 0)
+                        int received = handler.Receive(buf, receivedBytes, buf.Length - receivedBytes, SocketFlags.None);
+                        if (received == 0)
                             Error("Error in transfer: The remote computer closed the connection", handler);
-                        receivedBytes += tmp;
-                        tsiStatus.addTransferedBytes(tmp);
+                        receivedBytes += received;
+                        tsiStatus.addTransferedBytes(received);
                     }
                     bw.AddBuffer(buf);
 
@@ -295,12 +295,12 @@ namespace FastFileTransfer
                 Error("The remote computer uses another protocol (" + Encoding.ASCII.GetString(recProtocolName) + ")", handler);
             }
 
-            if (data[0] < 0 || (data[0] == 0 && data[1] < 4))
+            if (data[0] < PROTOCOL_VERSION_MAJOR || (data[0] == PROTOCOL_VERSION_MAJOR && data[1] < PROTOCOL_VERSION_MINOR))
             {
                 Error("Version error: The remote computer uses an older version of the application protocol", handler);
             }
 
-            if (data[0] > 0 || (data[0] == 0 && data[1] > 4))
+            if (data[0] > PROTOCOL_VERSION_MAJOR || (data[0] == PROTOCOL_VERSION_MAJOR && data[1] > PROTOCOL_VERSION_MINOR))
             {
                 Error("Version error: Your application protocol is to low (" + getProtocolVersionString() + " is needed)", handler);
             }

@@ -85,13 +85,13 @@ namespace FastFileTransfer
             pos += iStringBytes + 4;
             bIsFile = System.BitConverter.ToBoolean(data, pos);
             lSize = System.BitConverter.ToInt64(data, pos + 1);
-            iStringBytes = System.BitConverter.ToInt32(data, pos + 9);
+            int iObjects = System.BitConverter.ToInt32(data, pos + 9);
 
             pos += 13;
-            tos = new TransferObject[iStringBytes];
+            tos = new TransferObject[iObjects];
             if (bIsFile) iFiles = 1;
 
-            for (int i = 0; i < iStringBytes; i++)
+            for (int i = 0; i < iObjects; i++)
             {
                 tos[i] = new TransferObject(beginPath, data, ref pos);
                 iFiles += tos[i].getFiles();
@@ -134,14 +134,14 @@ namespace FastFileTransfer
             return getBinaryData(i);
         }
 
-        private byte[] getBinaryData(int iTokensToRemove)
+        private byte[] getBinaryData(int iCharsToRemove)
         {
             byte[] result = new byte[4096];
             int pos = 0;
 
-            byte[] tmp = System.Text.Encoding.Unicode.GetBytes(searchPath.Substring(iTokensToRemove));
-            pos = putBytes(ref result, pos, BitConverter.GetBytes(tmp.Length));
-            pos = putBytes(ref result, pos, tmp);
+            byte[] pathBytes = System.Text.Encoding.Unicode.GetBytes(searchPath.Substring(iCharsToRemove));
+            pos = putBytes(ref result, pos, BitConverter.GetBytes(pathBytes.Length));
+            pos = putBytes(ref result, pos, pathBytes);
 
             pos = putBytes(ref result, pos, BitConverter.GetBytes(bIsFile));
             pos = putBytes(ref result, pos, BitConverter.GetBytes(lSize));
@@ -149,7 +149,7 @@ namespace FastFileTransfer
 
             for (int i = 0; i < tos.Length; i++)
             {
-                pos = putBytes(ref result, pos, tos[i].getBinaryData(iTokensToRemove));
+                pos = putBytes(ref result, pos, tos[i].getBinaryData(iCharsToRemove));
             }
 
             System.Array.Resize(ref result, pos);
@@ -157,17 +157,17 @@ namespace FastFileTransfer
             return result;
         }
 
-        private int putBytes(ref byte[] arr, int pos, byte[] tmp)
+        private int putBytes(ref byte[] arr, int pos, byte[] bytes)
         {
-            if (pos + tmp.Length < arr.Length)
+            if (pos + bytes.Length < arr.Length)
             {
-                for (int i = 0; i < tmp.Length; i++) arr[pos + i] = tmp[i];
-                return pos + tmp.Length;
+                for (int i = 0; i < bytes.Length; i++) arr[pos + i] = bytes[i];
+                return pos + bytes.Length;
             }
             else
             {
                 System.Array.Resize(ref arr, arr.Length * 2);
-                return putBytes(ref arr, pos, tmp);
+                return putBytes(ref arr, pos, bytes);
             }
         }
     }

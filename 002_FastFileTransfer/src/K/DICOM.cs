@@ -486,8 +486,7 @@ namespace K
                                     }
 
                                     string[] separators = { "\\" };
-                                    var words = new string[5];
-                                    words = str.Split(separators, StringSplitOptions.None);
+                                    var words = str.Split(separators, StringSplitOptions.None);
                                     data.ipp.x = (int)(double.Parse(words[0]) - 0.5);
                                     data.ipp.y = (int)(double.Parse(words[1]) - 0.5);
                                     data.ipp.z = (int)(double.Parse(words[2]) - 0.5);
@@ -526,9 +525,9 @@ namespace K
             char[] charbuf = new char[100];
             char[] chartmp = new char[100];
             long now = 0;
-            int i = 0;
-            float ri_start = 0;
-            float ri_dosage = 0;
+            int imageNumber = 0;
+            float intercept = 0;
+            float slope = 0;
             data.prog.Maximum = data.slice; data.prog.Value = 0;
 
 
@@ -570,7 +569,7 @@ namespace K
                                         chartmp[j] = br.ReadChar();
                                         str = (str + chartmp[j]);
                                     }
-                                    ri_start = float.Parse(str);
+                                    intercept = float.Parse(str);
                                     str = "";
                                     break;
                                 case 0x1053:          //Scale slope
@@ -590,7 +589,7 @@ namespace K
                                         chartmp[j] = br.ReadChar();
                                         str = (str + chartmp[j]);
                                     }
-                                    ri_dosage = float.Parse(str);
+                                    slope = float.Parse(str);
                                     str = "";
                                     break;
 
@@ -624,7 +623,7 @@ namespace K
                                         chartmp[j] = br.ReadChar();
                                         str += chartmp[j].ToString();
                                     }
-                                    i = int.Parse(str);
+                                    imageNumber = int.Parse(str);
                                     str = "";
                                     break;
 
@@ -651,7 +650,7 @@ namespace K
                                         {
                                             Int16 tmp = br.ReadInt16();
                                             if (data.modality == "PT" && 0 > tmp) { tmp = 0; }
-                                            DICOMimage[k + (j) * data.width + (i - 1) * data.width * data.height] = (float)((tmp * ri_dosage) + (ri_start));
+                                            DICOMimage[k + (j) * data.width + (imageNumber - 1) * data.width * data.height] = tmp * slope + intercept;
                                         }
                                     }
                                 }
@@ -675,14 +674,14 @@ namespace K
 
             data.prog.Value = 0; data.prog.Maximum = data.slice;
 
-            int dmy = (int)DICOMimage.Min();
-            if (0 > dmy)
+            int min = (int)DICOMimage.Min();
+            if (0 > min)
             {
                 for (int n = 0; n < data.slice; n++)
                 {
                     for (int y = 0; y < data.width * data.height; ++y)
                     {
-                        DICOMimage[y + n * data.width * data.height] -= dmy;
+                        DICOMimage[y + n * data.width * data.height] -= min;
                     }
                     data.prog.Value = n;
                     Application.DoEvents();
@@ -707,9 +706,9 @@ namespace K
             char[] charbuf = new char[100];
             char[] chartmp = new char[100];
             long now = 0;
-            int i = 0;
-            double ri_start = 0;
-            double ri_dosage = 0;
+            int imageNumber = 0;
+            double intercept = 0;
+            double slope = 0;
 
             data.prog.Maximum = data.slice * data.maxframe;
             data.prog.Value = 0;
@@ -752,7 +751,7 @@ namespace K
                                         chartmp[j] = br.ReadChar();
                                         str = (str + chartmp[j]);
                                     }
-                                    ri_start = double.Parse(str);
+                                    intercept = double.Parse(str);
                                     str = "";
                                     break;
                                 case 0x1053:          //Scale slope
@@ -772,7 +771,7 @@ namespace K
                                         chartmp[j] = br.ReadChar();
                                         str = (str + chartmp[j]);
                                     }
-                                    ri_dosage = double.Parse(str);
+                                    slope = double.Parse(str);
                                     str = "";
                                     break;
 
@@ -806,7 +805,7 @@ namespace K
                                         chartmp[j] = br.ReadChar();
                                         str += chartmp[j].ToString();
                                     }
-                                    i = int.Parse(str);
+                                    imageNumber = int.Parse(str);
                                     str = "";
                                     break;
 
@@ -831,8 +830,8 @@ namespace K
                                         Int16 tmp = br.ReadInt16();
                                         if (data.modality == "PT" && 0 > tmp) tmp = 0;
 
-                                        int num = (i - 1) - (i - 1) / data.slice * data.slice;
-                                        DICOMimage[Data.p(k, j, num, ((i - 1) / data.slice) + 1, data)] = (float)((tmp * ri_dosage) + (ri_start));
+                                        int sliceIndex = (imageNumber - 1) - (imageNumber - 1) / data.slice * data.slice;
+                                        DICOMimage[Data.p(k, j, sliceIndex, ((imageNumber - 1) / data.slice) + 1, data)] = (float)((tmp * slope) + (intercept));
                                     }
                                 }
                                 loaded = true;

@@ -28,8 +28,8 @@ namespace K
         /*--- Enlarge ROI of Edge to cover an widely area ---*/
         public static void EnlargeEdge(int[] edge, int r, HeartPoint hp, Data data, ref int[] roi)
         {
-            // The square scanned around each edge voxel is one pixel wider than needed, but line
-            // 39 still limits the marked area to the disc.
+            // The square scanned around each edge voxel is one pixel wider than needed, but the
+            // disc test below still limits the marked area to the disc.
             int tr = r + 1;
 
             // Enlarges each edge voxel within its own slice only. Neighbouring slices are never
@@ -91,7 +91,7 @@ namespace K
             {
                 // tk2 is the angle of the line from trim2 to trim1, measured with image rows
                 // flipped so that up is positive. If the two trim points coincide, the result is
-                // 0/0 and gives NaN, and then the comparison on line 78 never clears anything.
+                // 0/0 and gives NaN, and then the comparison below never clears anything.
                 double k1 = hp.trim1[k].i - hp.trim2[k].i;
                 double k2 = hp.trim2[k].j - hp.trim1[k].j;
                 double tk1 = Math.Sqrt(k1 * k1 + k2 * k2);
@@ -358,7 +358,7 @@ namespace K
                     }
 
             //basal
-            double pi = 3.1415926535897932;
+            double pi = Math.PI;
             // Four sectors split at 45 degrees from the centre, labelled 11 to 14. Pixels exactly
             // at pi/4 go to the >= side.
             for (int k = s1; k <= e1; k++)
@@ -427,7 +427,7 @@ namespace K
             // Always allocates a new array, so earlier contents are thrown away. The layout is
             // [group, sector, voxel]. Only sector indices 1 up to 18 are used here.
             rroix = new int[10, 20, data.width * data.height * data.slice];
-            double pi = 3.141592653589793;
+            double pi = Math.PI;
             int[] s = new int[10];
             int[] e = new int[10];
 

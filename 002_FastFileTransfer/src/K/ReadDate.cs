@@ -172,8 +172,7 @@ namespace K
             for (int i = 0; i <= 255; i++)
             {
                 line = sr.ReadLine();
-                string[] splitstring = new string[2];
-                splitstring = line.Split('\t');
+                string[] splitstring = line.Split('\t');
                 col.r[i] = int.Parse(splitstring[0]);
                 col.g[i] = int.Parse(splitstring[1]);
                 col.b[i] = int.Parse(splitstring[2]);
@@ -256,7 +255,6 @@ namespace K
             framet = new int[2];
             patient = new Patient();
             pixsize = new Pos();
-            color = new Col.ColBar();
             color = Col.ReadLUT("GRAY");
             maxframe = 1;
             gate = 1;

@@ -27,7 +27,7 @@ namespace K
                     {
                         for (int i = -data.width / 2; i < data.width / 2-1; i++)
                         {
-                            int b = 0;
+                            int outside = 0;
                             affine.SetMatrixZRotate(degree);
 
                             affine.ConvertCoordinate(i, j, k, out cx, out cy, out cz);
@@ -35,7 +35,7 @@ namespace K
                             
                             //回転させたら外側の値が0になるようにする処理
                             if (cx <-data.width/2 || cx > (data.width / 2)-3 || cy < -data.height/2 || cy > (data.height / 2)-3)
-                                b = 1;
+                                outside = 1;
                             if (cx < -data.width / 2)
                                 cx = -data.width / 2;
                             if (cx > (data.width / 2) - 3)
@@ -57,9 +57,8 @@ namespace K
                             // / 30, 40 at fractions 0.5, 0.5 give a1 = 15, a2 = 35, val = 25.
                             double a1 = (inimage[Data.p(value_i2 + (data.width / 2), value_j1 + (data.height / 2), k, frame, data)] - inimage[Data.p(value_i1 + (data.width / 2), value_j1 + (data.height / 2), k, frame, data)]) * (cx - value_i1) + inimage[Data.p(value_i1 + (data.width / 2), value_j1 + (data.height / 2), k, frame, data)];
                             double a2 = (inimage[Data.p(value_i2 + (data.width / 2), value_j2 + (data.height / 2), k, frame, data)] - inimage[Data.p(value_i1 + (data.width / 2), value_j2 + (data.height / 2), k, frame, data)]) * (cx - value_i1) + inimage[Data.p(value_i1 + (data.width / 2), value_j2 + (data.height / 2), k, frame, data)];
-                            double val2 = (a2 - a1) * (cy - value_j1) + a1;
-                            val = (float)val2;
-                            if (b == 1)
+                            val = (float)((a2 - a1) * (cy - value_j1) + a1);
+                            if (outside == 1)
                                 val = 0;
                             if (i >= -data.width / 2 && i < data.width / 2 && j >= -data.height / 2 && j < data.height / 2)
                                 outimage[Data.p(i + data.width / 2, j + data.height / 2, k, frame, data)] = val;
@@ -96,14 +95,14 @@ namespace K
                     {
                         for (int i = 0; i < data.width; i++)
                         {
-                            int b = 0;
+                            int outside = 0;
                             affine.SetMatrixXRotate(degree);
                             affine.ConvertCoordinate(i, j, k, out cx, out cy, out cz);
                             
                             // Only cz and cy decide zeroing, because an X rotation always leaves
                             // cx equal to i.
                             if(cz<-data.slice/2 || cz>(data.slice/2)-3 || cy<-data.height/2 || cy>(data.height/2) - 3)
-                                b = 1;
+                                outside = 1;
                             if (cx < 0)
                                 cx = 0;
                             if (cx > (data.width-2))
@@ -124,9 +123,8 @@ namespace K
                             // j2, then blends the rows by the y fraction.
                             double a1 = (inimage[Data.p(i, value_j1 + (data.height / 2), value_k2 + (data.slice/2), frame, data)] - inimage[Data.p(i, value_j1 + (data.height / 2), value_k1 + (data.slice / 2), frame, data)]) * (cz - value_k1) + inimage[Data.p(i, value_j1 + (data.height / 2), value_k1 + (data.slice / 2), frame, data)];
                             double a2 = (inimage[Data.p(i, value_j2 + (data.height / 2), value_k2 + (data.slice / 2), frame, data)] - inimage[Data.p(i, value_j2 + (data.height / 2), value_k1 + (data.slice / 2), frame, data)]) * (cz - value_k1) + inimage[Data.p(i, value_j2 + (data.height / 2), value_k1 + (data.slice / 2), frame, data)];
-                            double val2 = (a2 - a1) * (cy - value_j1) + a1;
-                            val = (float)val2;
-                            if (b == 1)
+                            val = (float)((a2 - a1) * (cy - value_j1) + a1);
+                            if (outside == 1)
                                 val = 0;
                             if (k >= -data.slice / 2 && k < data.slice / 2 && j >= -data.height / 2 && j < data.height / 2)
                                 outimage[Data.p(i, j + data.height / 2, k + (data.slice/2), frame, data)] = val;

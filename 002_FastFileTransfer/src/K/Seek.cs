@@ -14,7 +14,7 @@ namespace K
         /// each step. Point i is the column, j the row and k the slice. The index is column +
         /// row*width + slice*width*height, plus frame*width*height*slice.
         /// </summary>
-        public static void MaxBloodPoint(float[] originalimage, float[] earlyimage, float[] delaydimage, Data data, Point point)
+        public static void MaxBloodPoint(float[] originalimage, float[] earlyimage, float[] delayedimage, Data data, Point point)
         {
             // count starts at 0, so a cube replaces the point only with a larger positive sum. If
             // none is positive, point keeps the coordinates it came in with.
@@ -44,7 +44,7 @@ namespace K
                             {
                                 for (int vk = -data.vn; vk <= data.vn; vk++)
                                 {
-                                    sum += (earlyimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height] - delaydimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height] + space / 2) / space;
+                                    sum += (earlyimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height] - delayedimage[k + vk + (j + vj) * data.width + (i + vi) * data.width * data.height] + space / 2) / space;
                                 }
                             }
                         }
@@ -356,8 +356,8 @@ namespace K
                 }
             }
 
-            threshold1 /= (float)dot1;
-            threshold2 /= (float)dot2;
+            threshold1 /= dot1;
+            threshold2 /= dot2;
 
             // For example, means of 900 and 700 give a shared cut of 800.
             float threshold = (threshold1 + threshold2) / 2;

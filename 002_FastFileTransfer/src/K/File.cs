@@ -114,7 +114,7 @@ filestream= new FileStream(data.filename, FileMode.Create, FileAccess.Write);
 			for (x = 0; x < data. width; x++)
 			{
 				k1 = image[x+ y*data. width + z * data.width* data.height] / 256;
-				k2 = (int)(image[x+ y*data. width + z * data.width* data.height] - k1 * 256);
+				k2 = image[x+ y*data. width + z * data.width* data.height] - k1 * 256;
 				filestream.WriteByte((byte)k1);
 				filestream.WriteByte((byte)k2);
 
@@ -136,11 +136,10 @@ ref float[]image
 {
 int n;
 BinaryReader reader;
-System.Collections.Generic.List <char> strs= new System.Collections.Generic.List <char>();
 string   str = "";
-string[] token = new  string[2];
-string[] split1 = new  string[10];
-string[] split2 = new  string[10];
+string[] token;
+string[] split1;
+string[] split2;
 reader= new BinaryReader(System.IO.File.OpenRead( data. filename));
 // The header is built one char at a time. Each field ends with ";;", and the field is parsed as
 // soon as that terminator is seen.
@@ -371,12 +370,10 @@ str = "PixelFormat=Float;;";
 // pixel data.
 str+="HEADER_END";
 for( int i = 0;i < str. Length;i++)writer. Write(str[i]);
-float buf;
 
 for( int n=0;n < image. Length;n++)
 {
-	buf= (float)image[n];
-	writer. Write(buf);
+	writer. Write(image[n]);
 }
 writer.Close();
 }
@@ -525,36 +522,36 @@ outimage[0, frame] /= volume;
 
 
 
-string buf="";
-if(flg==1)buf = "RV";
-if(flg==0)buf = "LV";
+string side="";
+if(flg==1)side = "RV";
+if(flg==0)side = "LV";
 // Output names are built by appending to data.filename, with "RV" or "LV" inserted according to
-// flg. Any other flg value leaves buf empty.
-System.IO.StreamWriter seria = new System.IO.StreamWriter(data.filename + buf + "apexk.prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
-seria.WriteLine(hp.apexk);
-seria.Close();
-System.IO.StreamWriter seria2 = new System.IO.StreamWriter(data.filename + buf + "basek.prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
-seria2.WriteLine(hp.basek);
-seria2.Close();
-System.IO.StreamWriter seria0 = new System.IO.StreamWriter(data.filename + "W" + buf + ".prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
-System.IO.StreamWriter seria1 = new System.IO.StreamWriter(data.filename + buf + ".prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
-System.IO.StreamWriter seria3 = new System.IO.StreamWriter(data.filename + "LLV" + ".prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
+// flg. Any other flg value leaves side empty.
+System.IO.StreamWriter apexWriter = new System.IO.StreamWriter(data.filename + side + "apexk.prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
+apexWriter.WriteLine(hp.apexk);
+apexWriter.Close();
+System.IO.StreamWriter baseWriter = new System.IO.StreamWriter(data.filename + side + "basek.prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
+baseWriter.WriteLine(hp.basek);
+baseWriter.Close();
+System.IO.StreamWriter meanWriter = new System.IO.StreamWriter(data.filename + "W" + side + ".prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
+System.IO.StreamWriter regionsWriter = new System.IO.StreamWriter(data.filename + side + ".prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
+System.IO.StreamWriter bloodPoolWriter = new System.IO.StreamWriter(data.filename + "LLV" + ".prn",false,System.Text.Encoding.GetEncoding("SHIFT-JIS"));
 for( frame = 1;frame <= data. maxframe;frame++)
 {
-	seria0.WriteLine(outimage[1, frame]. ToString());
-	seria3.WriteLine(outimage[0, frame]. ToString());
+	meanWriter.WriteLine(outimage[1, frame]. ToString());
+	bloodPoolWriter.WriteLine(outimage[0, frame]. ToString());
 }
 for( i = 0;i < 40;i++)
 for( frame = 1;frame <= data. maxframe;frame++)
 {
 // This writes all 40 rows, each with maxframe lines, one after another. Rows 0 and 1 are included.
-seria1.WriteLine(outimage[i, frame]. ToString());
+regionsWriter.WriteLine(outimage[i, frame]. ToString());
 }
-seria0.Close();
-seria1.Close();
-seria3.Close();
+meanWriter.Close();
+regionsWriter.Close();
+bloodPoolWriter.Close();
 data.prog.Maximum = data.slice;
-FileStream filestream = new FileStream( data. filename + buf + "ROI" , FileMode.Create, FileAccess.Write);
+FileStream filestream = new FileStream( data. filename + side + "ROI" , FileMode.Create, FileAccess.Write);
 for( slice = 0;slice < data. slice;slice++)
 	{
 		for( height = 0;height < data. height;height++)
@@ -696,9 +693,6 @@ for( k = 0;k < data1.slice;k++)
 }
 data1.prog.Maximum = 0;
 
-int x = (int)(cdata.slice * cdata.pixsize.z / data2.pixsize.z+0.5);
-if (x % 2 != 0)
-x ++;
 
 Application.DoEvents();
 data1.prog.Maximum = data2.slice;

@@ -647,7 +647,7 @@ namespace K {
                 try {
                     // Negative values are shown by their magnitude.
                     suv[i] = Math.Abs(double.Parse(reader.ReadLine()));
-                } catch (Exception e) {
+                } catch (Exception) {
                     suv[i] = 0;
                 }
             }
@@ -679,13 +679,13 @@ namespace K {
                 }
                 // Only suv[10..14], [21..26] and [31..36] are drawn. The other entries are scaled
                 // but never used.
-                int[] num8 = new int[40];
+                int[] colorIndex = new int[40];
                 for (int i = 1; i < 40; i++) {
                     // Maps 0..max onto color index 0..255 and clamps. Example: max 5 and value 2
                     // give 51.0 * 2 = 102. max must be above 0.
-                    num8[i] = (int)(255.0 / max * suv[i]);
-                    if (num8[i] < 0) num8[i] = 0;
-                    if (num8[i] > 255) num8[i] = 255;
+                    colorIndex[i] = (int)(255.0 / max * suv[i]);
+                    if (colorIndex[i] < 0) colorIndex[i] = 0;
+                    if (colorIndex[i] > 255) colorIndex[i] = 255;
                 }
 
                 // Walks the 200x200 square around the center (baseX + size, baseY + size). The
@@ -705,7 +705,7 @@ namespace K {
                         // The inner disc of radius 10 uses suv[10]. The center pixel has dis 0 and
                         // matches only this branch, so the Asin calls below never divide by 0.
                         if (dis < size / 10.0) {
-                            num = num8[10];
+                            num = colorIndex[10];
                             Color col = Col.ColBar.C(data.color, num);
                             bmpd.SetPixel((int)xb, (int)yb, col);
                         }
@@ -720,42 +720,42 @@ namespace K {
                             // and py >= 0 sends the horizontal axis to the upper checks. Each
                             // pixel in the ring therefore matches exactly one branch.
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 4.0) {
-                                num = num8[11];
+                                num = colorIndex[11];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 4.0) {
-                                num = num8[11];
+                                num = colorIndex[11];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 4.0) {
-                                num = num8[12];
+                                num = colorIndex[12];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 4.0) {
-                                num = num8[12];
+                                num = colorIndex[12];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 4.0) {
-                                num = num8[13];
+                                num = colorIndex[13];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 4.0) {
-                                num = num8[13];
+                                num = colorIndex[13];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 4.0) {
-                                num = num8[14];
+                                num = colorIndex[14];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 4.0) {
-                                num = num8[14];
+                                num = colorIndex[14];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
@@ -767,42 +767,42 @@ namespace K {
                         // suv[26].
                         if (dis >= size * 4.0 / 10.0 && dis < size * 7.0 / 10.0) {
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num8[21];
+                                num = colorIndex[21];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num8[21];
+                                num = colorIndex[21];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num8[22];
+                                num = colorIndex[22];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num8[23];
+                                num = colorIndex[23];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num8[24];
+                                num = colorIndex[24];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num8[24];
+                                num = colorIndex[24];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num8[25];
+                                num = colorIndex[25];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num8[26];
+                                num = colorIndex[26];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
@@ -811,42 +811,42 @@ namespace K {
                         // suv[31..36]. Pixels at distance 100 or more are not written.
                         if (dis >= size * 7.0 / 10.0 && dis < size) {
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num8[31];
+                                num = colorIndex[31];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num8[31];
+                                num = colorIndex[31];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num8[32];
+                                num = colorIndex[32];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num8[33];
+                                num = colorIndex[33];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num8[34];
+                                num = colorIndex[34];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num8[34];
+                                num = colorIndex[34];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num8[35];
+                                num = colorIndex[35];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num8[36];
+                                num = colorIndex[36];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
@@ -862,11 +862,11 @@ namespace K {
                 int baseY = 50;
                 int size = 100;
                 max = suv.Max();
-                int[] num10 = new int[40];
+                int[] colorIndex = new int[40];
                 for (int i = 1; i < 40; i++) {
-                    num10[i] = (int)(255.0 / max * suv[i]);
-                    if (num10[i] < 0) num10[i] = 0;
-                    if (num10[i] > 255) num10[i] = 255;
+                    colorIndex[i] = (int)(255.0 / max * suv[i]);
+                    if (colorIndex[i] < 0) colorIndex[i] = 0;
+                    if (colorIndex[i] > 255) colorIndex[i] = 255;
                 }
 
                 for (int y = 1; y <= size * 2; y++) {
@@ -881,49 +881,49 @@ namespace K {
                         // Same sector layout as flg 0, but with equal ring widths: a disc of
                         // radius 25, then rings at 25..50, 50..75 and 75..100.
                         if (dis < size / 4.0) {
-                            num = num10[10];
+                            num = colorIndex[10];
                             Color col = Col.ColBar.C(data.color, num);
                             bmpd.SetPixel((int)xb, (int)yb, col);
                         }
 
                         if (dis >= size / 4.0 && dis < size * 2.0 / 4.0) {
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 4.0) {
-                                num = num10[11];
+                                num = colorIndex[11];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 4.0) {
-                                num = num10[11];
+                                num = colorIndex[11];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 4.0) {
-                                num = num10[12];
+                                num = colorIndex[12];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 4.0) {
-                                num = num10[12];
+                                num = colorIndex[12];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 4.0) {
-                                num = num10[13];
+                                num = colorIndex[13];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 4.0) {
-                                num = num10[13];
+                                num = colorIndex[13];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 4.0) {
-                                num = num10[14];
+                                num = colorIndex[14];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 4.0) {
-                                num = num10[14];
+                                num = colorIndex[14];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
@@ -931,84 +931,84 @@ namespace K {
 
                         if (dis >= size * 2.0 / 4.0 && dis < size * 3.0 / 4.0) {
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num10[21];
+                                num = colorIndex[21];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num10[21];
+                                num = colorIndex[21];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num10[22];
+                                num = colorIndex[22];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num10[23];
+                                num = colorIndex[23];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num10[24];
+                                num = colorIndex[24];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num10[24];
+                                num = colorIndex[24];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num10[25];
+                                num = colorIndex[25];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num10[26];
+                                num = colorIndex[26];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                         }
                         if (dis >= size * 3.0 / 4.0 && dis < size) {
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num10[31];
+                                num = colorIndex[31];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 3.0) {
-                                num = num10[31];
+                                num = colorIndex[31];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num10[32];
+                                num = colorIndex[32];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num10[33];
+                                num = colorIndex[33];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num10[34];
+                                num = colorIndex[34];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 3.0) {
-                                num = num10[34];
+                                num = colorIndex[34];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 3.0) {
-                                num = num10[35];
+                                num = colorIndex[35];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 3.0) {
-                                num = num10[36];
+                                num = colorIndex[36];
                                 Color col = Col.ColBar.C(data.color, num);
                                 bmpd.SetPixel((int)xb, (int)yb, col);
                             }
@@ -1078,7 +1078,7 @@ namespace K {
                 for (int j = 1; j < 20; j++) {
                     try {
                         suvX[i, j] = Math.Abs(double.Parse(readerX.ReadLine()));
-                    } catch (Exception e) {
+                    } catch (Exception) {
                         suvX[i, j] = 0;
                     }
                 }
@@ -1106,12 +1106,12 @@ namespace K {
                     }
                 }
                 // Same 0..max to 0..255 mapping as PolarMAP; max must be above 0.
-                int[,] num16 = new int[10, 20];
+                int[,] colorIndex = new int[10, 20];
                 for (int i = 0; i < 10; i++) {
                     for (int j = 1; j < 20; j++) {
-                        num16[i, j] = (int)(255.0 / max * suvX[i, j]);
-                        if (num16[i, j] < 0) num16[i, j] = 0;
-                        if (num16[i, j] > 255) num16[i, j] = 255;
+                        colorIndex[i, j] = (int)(255.0 / max * suvX[i, j]);
+                        if (colorIndex[i, j] < 0) colorIndex[i, j] = 0;
+                        if (colorIndex[i, j] > 255) colorIndex[i, j] = 255;
                     }
                 }
                 // Center at (500, 150) and radius 100, with the same axis swap and sign flip as
@@ -1130,44 +1130,44 @@ namespace K {
                         // diagonals: top suvX[0,1], left [0,2], bottom [0,3], right [0,4].
                         if (dis < size / 10.0) {
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 4.0) {
-                                num = num16[0, 1];
+                                num = colorIndex[0, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= Math.PI / 4.0) {
-                                num = num16[0, 1];
+                                num = colorIndex[0, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 4.0) {
-                                num = num16[0, 2];
+                                num = colorIndex[0, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 4.0) {
-                                num = num16[0, 2];
+                                num = colorIndex[0, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 4.0) {
-                                num = num16[0, 3];
+                                num = colorIndex[0, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= Math.PI / 4.0) {
-                                num = num16[0, 3];
+                                num = colorIndex[0, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < Math.PI / 4.0) {
-                                num = num16[0, 4];
+                                num = colorIndex[0, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < Math.PI / 4.0) {
-                                num = num16[0, 4];
+                                num = colorIndex[0, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
 
@@ -1177,188 +1177,188 @@ namespace K {
                         // up to sector 12 at 60..90.
                         if (dis >= size / 10.0 && dis < size * 2.0 / 10.0) {
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[1, 1];
+                                num = colorIndex[1, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi / 6.0 && Math.Asin(py / dis) < pi * 2.0 / 6.0) {
-                                num = num16[1, 2];
+                                num = colorIndex[1, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 6.0) {
-                                num = num16[1, 3];
+                                num = colorIndex[1, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 6.0) {
-                                num = num16[1, 4];
+                                num = colorIndex[1, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 6.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 6.0) {
-                                num = num16[1, 5];
+                                num = colorIndex[1, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[1, 6];
+                                num = colorIndex[1, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[1, 7];
+                                num = colorIndex[1, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 6.0 && Math.Asin(py * (-1.0) / dis) >= pi / 6.0) {
-                                num = num16[1, 8];
+                                num = colorIndex[1, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 6.0) {
-                                num = num16[1, 9];
+                                num = colorIndex[1, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 6.0) {
-                                num = num16[1, 10];
+                                num = colorIndex[1, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 6.0 && Math.Asin(py / dis) < pi * 2.0 / 6.0) {
-                                num = num16[1, 11];
+                                num = colorIndex[1, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[1, 12];
+                                num = colorIndex[1, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 2.0 / 10.0 && dis < size * 3.0 / 10.0) {
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[2, 1];
+                                num = colorIndex[2, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi / 6.0 && Math.Asin(py / dis) < pi * 2.0 / 6.0) {
-                                num = num16[2, 2];
+                                num = colorIndex[2, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 6.0) {
-                                num = num16[2, 3];
+                                num = colorIndex[2, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 6.0) {
-                                num = num16[2, 4];
+                                num = colorIndex[2, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 6.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 6.0) {
-                                num = num16[2, 5];
+                                num = colorIndex[2, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[2, 6];
+                                num = colorIndex[2, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[2, 7];
+                                num = colorIndex[2, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 6.0 && Math.Asin(py * (-1.0) / dis) >= pi / 6.0) {
-                                num = num16[2, 8];
+                                num = colorIndex[2, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 6.0) {
-                                num = num16[2, 9];
+                                num = colorIndex[2, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 6.0) {
-                                num = num16[2, 10];
+                                num = colorIndex[2, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 6.0 && Math.Asin(py / dis) < pi * 2.0 / 6.0) {
-                                num = num16[2, 11];
+                                num = colorIndex[2, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[2, 12];
+                                num = colorIndex[2, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 3.0 / 10.0 && dis < size * 4.0 / 10.0) {
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[3, 1];
+                                num = colorIndex[3, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi / 6.0 && Math.Asin(py / dis) < pi * 2.0 / 6.0) {
-                                num = num16[3, 2];
+                                num = colorIndex[3, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 6.0) {
-                                num = num16[3, 3];
+                                num = colorIndex[3, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 6.0) {
-                                num = num16[3, 4];
+                                num = colorIndex[3, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 6.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 6.0) {
-                                num = num16[3, 5];
+                                num = colorIndex[3, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[3, 6];
+                                num = colorIndex[3, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[3, 7];
+                                num = colorIndex[3, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 6.0 && Math.Asin(py * (-1.0) / dis) >= pi / 6.0) {
-                                num = num16[3, 8];
+                                num = colorIndex[3, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 6.0) {
-                                num = num16[3, 9];
+                                num = colorIndex[3, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 6.0) {
-                                num = num16[3, 10];
+                                num = colorIndex[3, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 6.0 && Math.Asin(py / dis) < pi * 2.0 / 6.0) {
-                                num = num16[3, 11];
+                                num = colorIndex[3, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 6.0) {
-                                num = num16[3, 12];
+                                num = colorIndex[3, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         // Rings 4..9 (radius 40..100) have eighteen 20-degree sectors numbered
@@ -1367,625 +1367,625 @@ namespace K {
                         // is 60..80. Sectors 1 and 10 each span two quadrants, so each appears in
                         // two branches.
                         if (dis >= size * 4.0 / 10.0 && dis < size * 5.0 / 10.0) {
-                            // shou is the ring index into num16. The next five rings repeat this
-                            // block with shou 5..9.
-                            int shou = 4;
+                            // ring is the first index into colorIndex. The next five rings repeat
+                            // this block with ring 5..9.
+                            int ring = 4;
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 2];
+                                num = colorIndex[ring, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 3];
+                                num = colorIndex[ring, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 1.0 / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 4];
+                                num = colorIndex[ring, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 5];
+                                num = colorIndex[ring, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 6];
+                                num = colorIndex[ring, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 7];
+                                num = colorIndex[ring, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 8];
+                                num = colorIndex[ring, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 9];
+                                num = colorIndex[ring, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0) {
-                                num = num16[shou, 11];
+                                num = colorIndex[ring, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0) {
-                                num = num16[shou, 12];
+                                num = colorIndex[ring, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 1.0 / 9.0) {
-                                num = num16[shou, 13];
+                                num = colorIndex[ring, 13];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 14];
+                                num = colorIndex[ring, 14];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 15];
+                                num = colorIndex[ring, 15];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 16];
+                                num = colorIndex[ring, 16];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 17];
+                                num = colorIndex[ring, 17];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 18];
+                                num = colorIndex[ring, 18];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             // The 80..90-degree slice right of the top joins sector 1 with the
                             // 90..100 slice on the left.
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 5.0 / 10.0 && dis < size * 6.0 / 10.0) {
-                            int shou = 5;
+                            int ring = 5;
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 2];
+                                num = colorIndex[ring, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 3];
+                                num = colorIndex[ring, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 1.0 / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 4];
+                                num = colorIndex[ring, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 5];
+                                num = colorIndex[ring, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 6];
+                                num = colorIndex[ring, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 7];
+                                num = colorIndex[ring, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 8];
+                                num = colorIndex[ring, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 9];
+                                num = colorIndex[ring, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0) {
-                                num = num16[shou, 11];
+                                num = colorIndex[ring, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0) {
-                                num = num16[shou, 12];
+                                num = colorIndex[ring, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 1.0 / 9.0) {
-                                num = num16[shou, 13];
+                                num = colorIndex[ring, 13];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 14];
+                                num = colorIndex[ring, 14];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 15];
+                                num = colorIndex[ring, 15];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 16];
+                                num = colorIndex[ring, 16];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 17];
+                                num = colorIndex[ring, 17];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 18];
+                                num = colorIndex[ring, 18];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 6.0 / 10.0 && dis < size * 7.0 / 10.0) {
-                            int shou = 6;
+                            int ring = 6;
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 2];
+                                num = colorIndex[ring, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 3];
+                                num = colorIndex[ring, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 1.0 / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 4];
+                                num = colorIndex[ring, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 5];
+                                num = colorIndex[ring, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 6];
+                                num = colorIndex[ring, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 7];
+                                num = colorIndex[ring, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 8];
+                                num = colorIndex[ring, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 9];
+                                num = colorIndex[ring, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0) {
-                                num = num16[shou, 11];
+                                num = colorIndex[ring, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0) {
-                                num = num16[shou, 12];
+                                num = colorIndex[ring, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 1.0 / 9.0) {
-                                num = num16[shou, 13];
+                                num = colorIndex[ring, 13];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 14];
+                                num = colorIndex[ring, 14];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 15];
+                                num = colorIndex[ring, 15];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 16];
+                                num = colorIndex[ring, 16];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 17];
+                                num = colorIndex[ring, 17];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 18];
+                                num = colorIndex[ring, 18];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 7.0 / 10.0 && dis < size * 8.0 / 10.0) {
-                            int shou = 7;
+                            int ring = 7;
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 2];
+                                num = colorIndex[ring, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 3];
+                                num = colorIndex[ring, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 1.0 / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 4];
+                                num = colorIndex[ring, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 5];
+                                num = colorIndex[ring, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 6];
+                                num = colorIndex[ring, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 7];
+                                num = colorIndex[ring, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 8];
+                                num = colorIndex[ring, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 9];
+                                num = colorIndex[ring, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0) {
-                                num = num16[shou, 11];
+                                num = colorIndex[ring, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0) {
-                                num = num16[shou, 12];
+                                num = colorIndex[ring, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 1.0 / 9.0) {
-                                num = num16[shou, 13];
+                                num = colorIndex[ring, 13];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 14];
+                                num = colorIndex[ring, 14];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 15];
+                                num = colorIndex[ring, 15];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 16];
+                                num = colorIndex[ring, 16];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 17];
+                                num = colorIndex[ring, 17];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 18];
+                                num = colorIndex[ring, 18];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 8.0 / 10.0 && dis < size * 9.0 / 10.0) {
-                            int shou = 8;
+                            int ring = 8;
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 2];
+                                num = colorIndex[ring, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 3];
+                                num = colorIndex[ring, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 1.0 / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 4];
+                                num = colorIndex[ring, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 5];
+                                num = colorIndex[ring, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 6];
+                                num = colorIndex[ring, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 7];
+                                num = colorIndex[ring, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 8];
+                                num = colorIndex[ring, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 9];
+                                num = colorIndex[ring, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0) {
-                                num = num16[shou, 11];
+                                num = colorIndex[ring, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0) {
-                                num = num16[shou, 12];
+                                num = colorIndex[ring, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 1.0 / 9.0) {
-                                num = num16[shou, 13];
+                                num = colorIndex[ring, 13];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 14];
+                                num = colorIndex[ring, 14];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 15];
+                                num = colorIndex[ring, 15];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 16];
+                                num = colorIndex[ring, 16];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 17];
+                                num = colorIndex[ring, 17];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 18];
+                                num = colorIndex[ring, 18];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                         if (dis >= size * 9.0 / 10.0 && dis < size) {
-                            int shou = 9;
+                            int ring = 9;
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 2];
+                                num = colorIndex[ring, 2];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 3];
+                                num = colorIndex[ring, 3];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) >= pi * 1.0 / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 4];
+                                num = colorIndex[ring, 4];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 5];
+                                num = colorIndex[ring, 5];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 6];
+                                num = colorIndex[ring, 6];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 7];
+                                num = colorIndex[ring, 7];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 8];
+                                num = colorIndex[ring, 8];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 9];
+                                num = colorIndex[ring, 9];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px < 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 10];
+                                num = colorIndex[ring, 10];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 4.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 3.0 / 9.0) {
-                                num = num16[shou, 11];
+                                num = colorIndex[ring, 11];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 3.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 2.0 / 9.0) {
-                                num = num16[shou, 12];
+                                num = colorIndex[ring, 12];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi * 2.0 / 9.0 && Math.Asin(py * (-1.0) / dis) >= pi * 1.0 / 9.0) {
-                                num = num16[shou, 13];
+                                num = colorIndex[ring, 13];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py < 0 && Math.Asin(py * (-1.0) / dis) < pi / 9.0) {
-                                num = num16[shou, 14];
+                                num = colorIndex[ring, 14];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) < pi / 9.0) {
-                                num = num16[shou, 15];
+                                num = colorIndex[ring, 15];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi / 9.0 && Math.Asin(py / dis) < pi * 2.0 / 9.0) {
-                                num = num16[shou, 16];
+                                num = colorIndex[ring, 16];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 2.0 / 9.0 && Math.Asin(py / dis) < pi * 3.0 / 9.0) {
-                                num = num16[shou, 17];
+                                num = colorIndex[ring, 17];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 3.0 / 9.0 && Math.Asin(py / dis) < pi * 4.0 / 9.0) {
-                                num = num16[shou, 18];
+                                num = colorIndex[ring, 18];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                             if (px >= 0 && py >= 0 && Math.Asin(py / dis) >= pi * 4.0 / 9.0) {
-                                num = num16[shou, 1];
+                                num = colorIndex[ring, 1];
                                 Color col = Col.ColBar.C(data.color, num);
-                                bmpd.SetPixel((int)basexb, (int)baseyb, col);
+                                bmpd.SetPixel(basexb, baseyb, col);
                             }
                         }
                     }

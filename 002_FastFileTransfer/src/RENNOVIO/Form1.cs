@@ -620,8 +620,7 @@ namespace RENNOVIO
 				// search.
 				if(find_button.Enabled == true)
 				{
-					int i = 0;
-					i = find_textBox.GetFirstCharIndexOfCurrentLine();
+					int i = find_textBox.GetFirstCharIndexOfCurrentLine();
 					find_textBox.SelectionStart = i;
 					int j = find_textBox.Text.IndexOf("\r\n",i);
 					find_textBox.SelectionLength = j - i;

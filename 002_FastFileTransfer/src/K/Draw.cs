@@ -36,9 +36,9 @@ namespace K
         public static void EFline(int[] count, Data data, PictureBox picbox)
         {
             int height, width;
-            int gab = 10;
-            width = picbox.Width - gab * 2;
-            height = picbox.Height - gab * 2;
+            int margin = 10;
+            width = picbox.Width - margin * 2;
+            height = picbox.Height - margin * 2;
             int max = count.Max();
             int nframe = data.maxframe;
 
